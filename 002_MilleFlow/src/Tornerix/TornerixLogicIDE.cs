@@ -1,0 +1,153 @@
+namespace MilleFlow.Tornerix
+{
+    #region Using directives
+
+    using log4net;
+    using System;
+    using System.Windows.Forms;
+
+    using Beans;
+
+    using Millennium.Millewin.Contract;
+
+    #endregion Using directives
+
+    public class TornerixLogicIDE : ILogicIDE
+    {
+        /// <summary>
+        /// Item di menu
+        /// </summary>
+        private MenuItem _menuItem4;
+
+        /// <summary>
+        /// Form Corrente
+        /// </summary>
+        private Form _formCorrente;
+
+        private ctrlPPIP _ctrlPPIP1;
+
+        /// <summary>
+        /// The control is added hidden, so it appears only when the menu item is clicked. Must run
+        /// before Inizializza and PopulateMenuList, which use the fields created here.
+        /// </summary>
+        public void PrepareForms(Form padre)
+        {
+            _formCorrente = padre;
+
+
+            _ctrlPPIP1 = new ctrlPPIP();
+            _ctrlPPIP1.Hide();
+
+            padre.Controls.Add(_ctrlPPIP1);
+
+            _menuItem4 = new MenuItem();
+
+        }
+
+        /// <summary>
+        /// Returns null when the settings are complete; otherwise it returns an Italian message
+        /// listing what is missing. The outer test checks only CodiceAsl and CodiceRegione, so a
+        /// missing CodiceRegionale is reported only when one of those also fails.
+        /// </summary>
+        public string CheckPrerequisiti(IUser medicoCorrente)
+        {
+            string ret = null;
+            if (string.IsNullOrEmpty(medicoCorrente.CodiceAsl) || string.IsNullOrEmpty(medicoCorrente.CodiceRegione) ||
+                medicoCorrente.CodiceRegione.Length != 3 || medicoCorrente.CodiceAsl.Length != 3)
+            {
+                ret = "Mancano le impostazioni di questa anagrafica: ";
+                if (string.IsNullOrEmpty(medicoCorrente.CodiceAsl))
+                {
+                    ret += "Codice ASL, ";
+                }
+
+                if (string.IsNullOrEmpty(medicoCorrente.CodiceRegionale))
+                {
+                    ret += "Codice Regionale del medico, ";
+                }
+
+                if (string.IsNullOrEmpty(medicoCorrente.CodiceRegione) || medicoCorrente.CodiceRegione.Length != 3)
+                {
+                    ret += "Codice regione dell'ASL, ";
+                }
+
+                if (string.IsNullOrEmpty(medicoCorrente.CodiceAsl) || medicoCorrente.CodiceAsl.Length != 3)
+                {
+                    ret += "Codice Provincia dell'ASL, ";
+                }
+
+                ret += "verificare con il tecnico di MilleGPI!";
+            }
+
+            return ret;
+        }
+
+        public MenuItem[] PopulateMenuList()
+        {
+            MenuItem[] m = { _menuItem4 };
+            _menuItem4.Index = 1;
+            _menuItem4.Text = @"&Report PPIP";
+            // Each call adds another Click handler, so calling this more than once would open the
+            // view once per handler.
+            _menuItem4.Click += MenuItem4Click;
+
+            return m;
+        }
+
+        /// <summary>
+        /// Null means this module adds no options menu entries.
+        /// </summary>
+        public MenuItem[] PopulateOpzioniList()
+        {
+            return null;
+        }
+
+        public void Inizializza(IUser medicoCorrente, IMillewin mille)
+        {
+            _ctrlPPIP1.SetMedico(medicoCorrente, mille);
+            _menuItem4.Enabled = true;
+        }
+
+        /// <summary>
+        /// Visualizza il Report
+        /// </summary>
+        /// <param name="o"></param>
+        /// <param name="e"></param>
+        private void MenuItem4Click(object o, EventArgs e)
+        {
+            if (_menuItem4.Enabled)
+            {
+                VisualizzaControllo(_ctrlPPIP1);
+            }
+        }
+
+        /// <summary>
+        /// Visualizza controllo
+        /// </summary>
+        /// <param name="control">controllo</param>
+        private void VisualizzaControllo(UserControl control)
+        {
+            if (control != null)
+            {
+                control.Visible = true;
+                control.BringToFront();
+            }
+
+            // Only other ctrlPPIP instances are hidden; UserControls of other kinds stay visible
+            // behind the one brought to front.
+            foreach (Control c in _formCorrente.Controls)
+            {
+                if (c is UserControl && c != control && c.Visible)
+                {
+                    if (c is ctrlPPIP)
+                    {
+                        c.Hide();
+                    }
+                }
+            }
+
+            _formCorrente.KeyPreview = true;
+        }
+
+    }
+}
