@@ -2,6 +2,7 @@ using Millennium.Millewin.Contract;
 using System;
 using System.Windows.Forms;
 using Utility;
+using DAO.Sylenor;
 
 namespace DAO_BASE
 {

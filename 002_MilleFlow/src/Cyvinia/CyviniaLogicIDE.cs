@@ -49,7 +49,7 @@ namespace MilleFlow.Cyvinia
                 || string.IsNullOrEmpty(utente.CodiceRegione)
                 || string.IsNullOrEmpty(utente.CodiceRegionale)
                 || utente.CodiceRegione.Length != 3
-                || utente.CodiceAsl.Length != 3
+                || utente.CodiceAsl.Length != 4
                 )
             {
                 result = "Creazione MilleFlow Cyvinia: mancano informazioni: ";
@@ -66,7 +66,7 @@ namespace MilleFlow.Cyvinia
                 {
                     result += "Codice Regione non valido, ";
                 }
-                if (string.IsNullOrEmpty(utente.CodiceAsl) || utente.CodiceAsl.Length != 3)
+                if (string.IsNullOrEmpty(utente.CodiceAsl) || utente.CodiceAsl.Length != 4)
                 {
                     result += "Codice ASL non valido, ";
                 }

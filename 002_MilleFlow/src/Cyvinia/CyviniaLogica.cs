@@ -216,6 +216,11 @@ namespace MilleFlow.Cyvinia
             }
         }
 
+        internal IPaziente GetPaziente(string idPaziente)
+        {
+            return m_PazienteAdapter.GetPatientFromId(idPaziente);
+        }
+
         internal IPaziente GetRandomValidPatient(string idMedico)
         {
             if (string.IsNullOrEmpty(idMedico))

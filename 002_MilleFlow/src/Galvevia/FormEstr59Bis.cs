@@ -514,7 +514,7 @@ namespace MilleFlow.Galvevia
                             String cognome = assistito.Cognome;
                             String nome = assistito.Nome;
                             String codFiscale = assistito.CodiceFiscale;
-                            String dataAccesso = v.DataEffettuazione.ToString("dd/MM/yyyy");
+                            String dataAccesso = v.DataEffettuazione.ToString("ddMMyyyy");
                             String tipologiaAccessi = v.NomePrestazione;
 
                             // The note passed to DisattivaPPIP is the current date. If building

@@ -3,10 +3,6 @@ using System.Windows.Forms;
 using log4net;
 using Millennium.Millewin.Contract;
 using BE=Beans;
-using CntrFarmaci.Athena;
-using MilleBridge.PDS;
-using StampaPDS;
-using MillePDF;
 
 namespace MilleFlow.Galvevia
 {

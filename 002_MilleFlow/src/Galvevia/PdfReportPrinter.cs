@@ -3,8 +3,7 @@ namespace MilleFlow.Galvevia {
     using System.IO;
     using MilleFlow.Galvevia.StruttureDati;
     using System.Collections.Generic;
-    using Eu.Teltaza.MilleCommons.Beans;
-    using Beans.Beans;
+    using Eu.Dedalus.MilleCommons.Beans;
     using Utility;
     using Beans;
     using log4net;

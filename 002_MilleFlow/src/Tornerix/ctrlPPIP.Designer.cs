@@ -555,7 +555,7 @@ namespace MilleFlow.Tornerix
 				{
 					item = "PIP";
 				}
-				else if (str != "USL/Farmacia")
+				else if (str != "PPIP da USL/Farmacia")
 				{
 					if (str == "PPIP")
 					{
@@ -822,7 +822,7 @@ namespace MilleFlow.Tornerix
 			this.dtgPpip.AutoGenerateColumns = false;
 			this.dtgPpip.BackgroundColor = SystemColors.InactiveBorder;
 			this.dtgPpip.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-			this.dtgPpip.Columns.AddRange(new DataGridViewColumn[] { this.colCodice, this.colCodiceFiscale, this.colCognome, this.colPpipAttivi });
+			this.dtgPpip.Columns.AddRange(new DataGridViewColumn[] { this.colDataPrescrizione, this.colModoErogazione, this.colQuantita, this.colRicetta, this.colSsn, this.colNote });
 			this.dtgPpip.ContextMenuStrip = this.contextMenu;
 			this.dtgPpip.DataSource = this.bsPpip;
 			this.dtgPpip.Dock = DockStyle.Fill;
@@ -880,7 +880,7 @@ namespace MilleFlow.Tornerix
 			this.dtgAssistiti.AutoGenerateColumns = false;
 			this.dtgAssistiti.BackgroundColor = SystemColors.InactiveBorder;
 			this.dtgAssistiti.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-			this.dtgAssistiti.Columns.AddRange(new DataGridViewColumn[] { this.colDataPrescrizione, this.colModoErogazione, this.colQuantita, this.colRicetta, this.colSsn, this.colNote });
+			this.dtgAssistiti.Columns.AddRange(new DataGridViewColumn[] { this.colCodice, this.colCodiceFiscale, this.colCognome, this.colPpipAttivi });
 			this.dtgAssistiti.DataSource = this.bsAssistiti;
 			this.dtgAssistiti.Dock = DockStyle.Top;
 			this.dtgAssistiti.Location = new Point(0, 0);

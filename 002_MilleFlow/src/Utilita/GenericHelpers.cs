@@ -19,7 +19,7 @@ namespace MilleFlow.Utilita
         /// </summary>
         /// <param name="sourceDateTime">The SourceDateTime</param>
         /// <returns>The date time</returns>
-        public static DateTime GetFirstDayOfWeek(DateTime sourceDateTime)
+        public static DateTime GetFirstDayOfWeek(this DateTime sourceDateTime)
         {
             // For a Wednesday (3) this subtracts 3 days.
             DayOfWeek daysOffset = (DayOfWeek)(0 - (int)sourceDateTime.DayOfWeek);
@@ -33,7 +33,7 @@ namespace MilleFlow.Utilita
         /// </summary>
         /// <param name="sourceDateTime">The SourceDateTime</param>
         /// <returns>The date time</returns>
-        public static DateTime GetLastDayOfWeek(DateTime sourceDateTime)
+        public static DateTime GetLastDayOfWeek(this DateTime sourceDateTime)
         {
             // For a Wednesday this adds 3 days to reach Saturday.
             DayOfWeek daysOffset = (DayOfWeek)(6 - (int)sourceDateTime.DayOfWeek);
@@ -47,7 +47,7 @@ namespace MilleFlow.Utilita
         /// </summary>
         /// <param name="dtDate">The date time to get month from</param>
         /// <returns>The date time</returns>
-        public static DateTime GetFirstDayOfMonth(DateTime dtDate)
+        public static DateTime GetFirstDayOfMonth(this DateTime dtDate)
         {
             DateTime result = dtDate;
             // For day 17 this subtracts 16 days.
@@ -76,7 +76,7 @@ namespace MilleFlow.Utilita
         /// </summary>
         /// <param name="dtDate">The date time to get month from</param>
         /// <returns>The date time</returns>
-        public static DateTime GetLastDayOfMonth(DateTime dtDate)
+        public static DateTime GetLastDayOfMonth(this DateTime dtDate)
         {
             DateTime result = dtDate;
             // For 31 Jan, adding a month clamps to 28 or 29 Feb, and subtracting that day count

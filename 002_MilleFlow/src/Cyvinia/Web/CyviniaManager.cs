@@ -57,7 +57,7 @@ namespace MilleFlow.Cyvinia.Web {
       if (!string.IsNullOrEmpty(proxyAddr)) {
         string proxyPwd = Millewin.GetOpzione(TipoOpzione.ProxyWeb, "password");
         string proxyUser = Millewin.GetOpzione(TipoOpzione.ProxyWeb, "username");
-        cliente.SetProxy(proxyAddr, proxyUser, proxyPwd);
+        cliente.SetProxy(proxyAddr, proxyPwd, proxyUser);
       }
 
       // The cast assumes the doctor also implements IPdsUser. Any other IUser throws

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Data;
-using MilleFlow.Galvevia.BusinessLogic;
 
 namespace MilleFlow.Galvevia.StruttureDati
 {

@@ -1,0 +1,19 @@
+#!/bin/bash
+# Starts MilleFlow with what it needs from stubs/: the stand-in host database, freshly loaded and set
+# to the region given first (CAM, PIE, TOS or any other code), and the Cyvinia regional service
+# replacement on 127.0.0.1:8765. The other arguments go to the program, e.g.
+#   bash stubs/avvia.sh CAM /urossi /arossi1
+#   bash stubs/avvia.sh PIE /uferrero /p6665727265726f31 /tMilleFlow_Piemonte /mVisualizza
+# Needs a display: under Xvfb, run it through xvfb-run -a.
+set -e
+cd "$(dirname "$0")/.."
+regione=${1:?regione: CAM, PIE o TOS}
+shift
+[ -f 002_MilleFlow/bin/Debug/net48/MilleFlow.exe ] || dotnet build MilleFlow.sln
+bash stubs/db/prepara.sh
+PGPASSWORD=milleflow psql -q -h localhost -U milleflow -d milleps -v regione="$regione" -c "UPDATE pratica SET codice_regione = :'regione'"
+python3 stubs/cyvinia/servizio.py 8765 &
+servizio=$!
+trap 'kill $servizio' EXIT
+cd 002_MilleFlow/bin/Debug/net48
+MONO_IOMAP=all mono MilleFlow.exe "$@"
