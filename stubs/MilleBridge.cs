@@ -264,7 +264,7 @@ namespace MilleBridge.Adapter
 
         public List<IPaziente> GetPatientFromIdLst(List<string> ids)
         {
-            return Cerca("id = ANY(@p0)", ids.ToArray());
+            return Cerca("id = ANY(@p0)", (object)ids.ToArray());
         }
 
         /// <summary>The user's patients whose surname and name begin with the given text, in any case.</summary>

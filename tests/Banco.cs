@@ -126,18 +126,19 @@ namespace MilleFlow.Tests
             return dir;
         }
 
-        /// <summary>Everything logged from now on, at every level.</summary>
-        public static log4net.Appender.MemoryAppender RegistraLog()
+        /// <summary>What the program writes to its log (bin/log4net.config) from now on.</summary>
+        public static Func<string> RegistraLog()
         {
-            var memoria = new log4net.Appender.MemoryAppender();
-            log4net.Config.BasicConfigurator.Configure(memoria);
-            ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).Root.Level = log4net.Core.Level.All;
-            return memoria;
-        }
-
-        public static List<string> Messaggi(this log4net.Appender.MemoryAppender memoria)
-        {
-            return memoria.GetEvents().Select(e => e.RenderedMessage).ToList();
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MilleFlow.log");
+            long inizio = File.Exists(file) ? new FileInfo(file).Length : 0;
+            return () =>
+            {
+                using (var flusso = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    flusso.Seek(inizio, SeekOrigin.Begin);
+                    return new StreamReader(flusso).ReadToEnd();
+                }
+            };
         }
     }
 
@@ -151,12 +152,23 @@ namespace MilleFlow.Tests
         private readonly HashSet<Form> visti = new HashSet<Form>();
 
         public readonly List<string> Messaggi = new List<string>();
+        public readonly List<Exception> Errori = new List<Exception>();
         public Func<string, DialogResult> Risposta = testo => DialogResult.No;
         public Action<Form> Altro = form => { };
 
         public Risponditore()
         {
-            timer.Tick += (s, e) => Rispondi();
+            timer.Tick += (s, e) =>
+            {
+                try
+                {
+                    Rispondi();
+                }
+                catch (Exception errore)
+                {
+                    Errori.Add(errore);
+                }
+            };
             timer.Start();
         }
 
@@ -185,6 +197,7 @@ namespace MilleFlow.Tests
         {
             timer.Stop();
             timer.Dispose();
+            Assert.Empty(Errori);
         }
     }
 

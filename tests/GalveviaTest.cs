@@ -1,22 +1,27 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Beans;
 using MilleFlow.Galvevia;
+using MilleFlow.Galvevia.StruttureDati;
 using Xunit;
 
 namespace MilleFlow.Tests
 {
+    /// <summary>Jobs 2 to 5: the CAM module (Parametri PPIP, Stampa PPIP, Stampa Estrazione).</summary>
     public class GalveviaTest
     {
-        private static DateTime MesePrecedente
+        private static readonly DateTime Mese = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
+
+        private static string Giorno(int giorno, string formato)
         {
-            get { return DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1); }
+            return Mese.AddDays(giorno).ToString(formato);
         }
 
         [Fact]
-        public void ParametriPpip_estrae_pazienti_e_visite_del_mese()
+        public void ParametriPpip_estrae_pazienti_e_visite_per_fonte()
         {
             using (var programma = new Programma("CAM", "rossi", "rossi1"))
             {
@@ -25,6 +30,138 @@ namespace MilleFlow.Tests
                 var assistiti = Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti");
                 Assert.Equal(new[] { "Amato", "Esposito" }, assistiti.Select(a => a.Cognome));
                 Assert.Equal(new[] { "V_C1", "V_C2" }, assistiti[1].Visite.Select(v => v.IdPrestazioneOvisita));
+
+                Banco.Campo<ComboBox>(schermo, "cbo_source").SelectedIndex = 2;
+                Banco.Clicca(schermo, "btn_estrai");
+                assistiti = Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti");
+                Assert.Equal("V_C5", assistiti.Single().Visite.Single().IdPrestazioneOvisita);
+            }
+        }
+
+        [Fact]
+        public void Periodo_settimanale_e_mensile_si_allineano()
+        {
+            using (var ospite = new Form())
+            {
+                var schermo = new FormEstr59Bis();
+                ospite.Controls.Add(schermo);
+                ospite.Show();
+                schermo.Visible = true;
+                var dal = Banco.Campo<DateTimePicker>(schermo, "dp_dataInizio");
+                var al = Banco.Campo<DateTimePicker>(schermo, "dp_dataFine");
+                Assert.Equal(Mese, dal.Value.Date);
+                Assert.Equal(Mese.AddMonths(1).AddDays(-1), al.Value.Date);
+
+                Banco.Campo<RadioButton>(schermo, "rb_settimanale").Checked = true;
+                dal.Value = new DateTime(2026, 12, 9);
+                Assert.Equal(new DateTime(2026, 12, 6), dal.Value.Date);
+                Assert.Equal(new DateTime(2026, 12, 12), al.Value.Date);
+
+                Banco.Campo<RadioButton>(schermo, "rb_mensile").Checked = true;
+                al.Value = new DateTime(2024, 2, 10);
+                Assert.Equal(new DateTime(2024, 2, 1), dal.Value.Date);
+                Assert.Equal(new DateTime(2024, 2, 29), al.Value.Date);
+            }
+        }
+
+        [Fact]
+        public void NullificaAccessi_esporta_le_aperture_e_le_disattiva()
+        {
+            string cartella = Banco.CartellaTemporanea();
+            var log = Banco.RegistraLog();
+            using (var programma = new Programma("CAM", "rossi", "rossi1"))
+            {
+                FormEstr59Bis schermo = programma.Apri<FormEstr59Bis>("Parametri PPIP");
+                Banco.Clicca(schermo, "btn_estrai");
+                string file = Path.Combine(cartella, "ACCESSI_REPLICATE_DB_NEW_GOVERNANCE.txt");
+                Banco.Chiama(schermo, "NullificaAccessi", file);
+
+                string[] righe = File.ReadAllLines(file);
+                Assert.Equal(2, righe.Length);
+                Assert.All(righe, r => Assert.Equal(200, r.Length));
+                Assert.Equal("150201RSSMRA60A01F839X01" + "Amato".PadRight(40) + "Rosa".PadRight(40) + "MTARSO52L42F839B" + new string(' ', 22)
+                    + Giorno(4, "ddMMyyyy") + "Apertura ADI".PadRight(50), righe[0]);
+                Assert.Equal(new[] { "Aggiornamenti versati in " + file, "Vuoi Continuare?" }, programma.Dialoghi.Messaggi);
+                Assert.DoesNotContain("V_C1", Banco.Attive("MED_CAM_1"));
+                Assert.DoesNotContain("V_C3", Banco.Attive("MED_CAM_1"));
+                Assert.Contains("V_C2", Banco.Attive("MED_CAM_1"));
+
+                Banco.Clicca(schermo, "btnReport");
+                Assert.Contains("Failed to unlock DebenuPDFLibraryDLL1014.dll", log());
+            }
+        }
+
+        [Fact]
+        public void Menu_della_griglia_disattiva_una_visita()
+        {
+            using (var programma = new Programma("CAM", "rossi", "rossi1"))
+            {
+                FormEstr59Bis schermo = programma.Apri<FormEstr59Bis>("Parametri PPIP");
+                Banco.Clicca(schermo, "btn_estrai");
+                Banco.Campo<BindingSource>(schermo, "bindingSource_1").Position = 1;
+                DataGridView visite = Banco.Campo<DataGridView>(schermo, "dgvAssistiti");
+                visite.CurrentCell = visite.Rows[1].Cells[0];
+                Banco.Clicca(schermo, "chiamataMensileToolStripMenuItem1");
+                Assert.Equal(new[] { "P_C1", "P_C2", "P_C3", "P_C4", "V_C1", "V_C3", "V_C4", "V_C5", "V_C6", "V_C7" }, Banco.Attive("MED_CAM_1"));
+                Assert.Equal(new[] { "V_C1" }, Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti")[1].Visite.Select(v => v.IdPrestazioneOvisita));
+            }
+        }
+
+        [Fact]
+        public void StampaPpip_elenca_esporta_e_disattiva()
+        {
+            string cartella = Banco.CartellaTemporanea();
+            var log = Banco.RegistraLog();
+            using (var programma = new Programma("CAM", "rossi", "rossi1"))
+            {
+                ctrlPPIP schermo = programma.Apri<ctrlPPIP>("Stampa PPIP");
+                Banco.Clicca(schermo, "cmdVisualizza");
+                var assistiti = Banco.Campo<List<Assistito59Bis>>(schermo, "assistiti");
+                Assert.Equal(new[] { "Amato:P_C2|P_C3", "Esposito:P_C1" }, assistiti.Select(a => a.Cognome + ":" + string.Join("|", a.Ppips.Select(p => p.IdPrestazioneOvisita))));
+
+                string file = Path.Combine(cartella, "PRESTAZIONI_AGGIUNTIVE.txt");
+                Banco.Chiama(schermo, "EsportaPrestazioni", file);
+                string[] righe = File.ReadAllLines(file);
+                Assert.Equal("150201RSSMRA60A01F839X01" + "Amato".PadRight(40) + "Rosa".PadRight(40) + "02071952" + "F" + "063049" + "MTARSO52L42F839B"
+                    + new string(' ', 19) + "063064" + "Via Roma 3".PadRight(40) + Giorno(11, "ddMMyyyy") + "12", righe[0]);
+                Assert.Equal(210, righe[1].Length);
+                Assert.EndsWith("01", righe[1]);
+                Assert.Equal(new[] { "P_C3", "P_C4" }, Banco.Attive("MED_CAM_1").Where(id => id.StartsWith("P_")));
+
+                Banco.Clicca(schermo, "cmdStampa");
+                Assert.Contains("Failed to unlock DebenuPDFLibraryDLL1014.dll", log());
+            }
+        }
+
+        [Fact]
+        public void StampaPpip_del_pediatra_usa_la_numerazione_pediatrica()
+        {
+            string file = Path.Combine(Banco.CartellaTemporanea(), "PRESTAZIONI_AGGIUNTIVE.txt");
+            using (var programma = new Programma("CAM", "verdi", "verdi1"))
+            {
+                ctrlPPIP schermo = programma.Apri<ctrlPPIP>("Stampa PPIP");
+                Banco.Clicca(schermo, "cmdVisualizza");
+                Banco.Chiama(schermo, "EsportaPrestazioni", file);
+                Assert.EndsWith(Giorno(14, "ddMMyyyy") + "87", File.ReadAllText(file));
+            }
+        }
+
+        [Fact]
+        public void StampaEstrazione_scrive_le_righe_panoramiche()
+        {
+            string file = Path.Combine(Banco.CartellaTemporanea(), "IMPEGNATIVE_SSR.txt");
+            using (var programma = new Programma("CAM", "rossi", "rossi1"))
+            {
+                ctrlFarmaci schermo = programma.Apri<ctrlFarmaci>("Stampa Estrazione");
+                Banco.Clicca(schermo, "cmdEstrai");
+                Banco.Chiama(schermo, "EsportaImpegnative", file);
+                string[] righe = File.ReadAllLines(file);
+                Assert.Equal(new[]
+                {
+                    "12345" + "SPSCRI40C12F839A" + Giorno(3, "dd/MM/yyyy") + "012345678 " + "401.9" + "0" + "2 " + "023456789 " + "     " + "1" + "2 " + "f" + new string(' ', 10),
+                    "12345" + "MTARSO52L42F839B" + Giorno(5, "dd/MM/yyyy") + "045678901 " + "250.0" + "0" + "1 " + "056789012 " + "     " + "1" + "3 " + "f" + new string(' ', 10)
+                }, righe);
+                Assert.Equal(righe, Banco.Campo<TextBox>(schermo, "txtRighe").Lines);
             }
         }
     }

@@ -39,13 +39,18 @@ namespace MilleFlow.Tests
             return Finestra.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text.Replace("&", "") == testo);
         }
 
-        /// <summary>Clicks a Strumenti or Opzioni item and returns the screen it shows, if any.</summary>
+        /// <summary>Clicks a Strumenti or Opzioni item.</summary>
+        public void Clicca(string voce)
+        {
+            Finestra.Menu.MenuItems.Cast<MenuItem>().SelectMany(m => m.MenuItems.Cast<MenuItem>()).Single(m => m.Text.Replace("&", "") == voce).PerformClick();
+            Application.DoEvents();
+        }
+
+        /// <summary>Clicks a Strumenti item and returns the screen it shows.</summary>
         public T Apri<T>(string voce) where T : Control
         {
-            MenuItem item = Finestra.Menu.MenuItems.Cast<MenuItem>().SelectMany(m => m.MenuItems.Cast<MenuItem>()).Single(m => m.Text.Replace("&", "") == voce);
-            item.PerformClick();
-            Application.DoEvents();
-            return Finestra.Controls.OfType<T>().SingleOrDefault(c => c.Visible);
+            Clicca(voce);
+            return Finestra.Controls.OfType<T>().Single(c => c.Visible);
         }
 
         public void Dispose()

@@ -556,9 +556,13 @@ namespace MilleFlow.Cyvinia.Web
             connection.Timeout = timeout;
             connection.KeepAlive = false;
             connection.Method = METHODGET;
-            var response = (HttpWebResponse)connection.GetResponse();
-            var retval = new StreamReader(response.GetResponseStream()).ReadToEnd();
-            return retval;
+            // The response is closed so that its connection goes back to the pool: two left open
+            // exhaust the host's connection limit and the next call times out.
+            using (var response = (HttpWebResponse)connection.GetResponse())
+            {
+                var retval = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                return retval;
+            }
         }
 
         private bool IsToken(ErrorCyvinia error)
