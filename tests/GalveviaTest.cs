@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Beans;
 using MilleFlow.Galvevia;
 using MilleFlow.Galvevia.StruttureDati;
+using MilleFlow.Utilita;
 using Xunit;
 
 namespace MilleFlow.Tests
@@ -163,6 +164,66 @@ namespace MilleFlow.Tests
                 }, righe);
                 Assert.Equal(righe, Banco.Campo<TextBox>(schermo, "txtRighe").Lines);
             }
+        }
+
+        [Fact]
+        public void AccessiAdp_controlla_i_campi_e_scrive_200_caratteri()
+        {
+            Func<string, string, AccessiAdp> accesso = (cognome, data) => new AccessiAdp("150", "201", "01", "RSSMRA60A01F839X", cognome, "Rosa", "MTARSO52L42F839B", data, "Apertura");
+            Assert.Equal("ass_data_accesso", Assert.Throws<ArgumentNullException>(() => accesso("Amato", "")).ParamName);
+            Assert.Throws<ArgumentOutOfRangeException>(() => accesso("Amato", "01/12/2026"));
+            Assert.Throws<ArgumentOutOfRangeException>(() => accesso(new string('A', 41), "01122026"));
+            Assert.Equal(200, AccessiAdp.Serialize(accesso(new string('A', 40), "01122026")).Length);
+            Assert.Equal(new string(' ', 200), AccessiAdp.Serialize(new AccessiAdp()).PadRight(200));
+        }
+
+        [Fact]
+        public void AccessiPipp_vuole_un_codice_di_due_caratteri()
+        {
+            Func<string, MilleFlow.Galvevia.StruttureDati.AccessiPipp> accesso = codice => new MilleFlow.Galvevia.StruttureDati.AccessiPipp("150", "201", "01", "RSSMRA60A01F839X",
+                "Amato", "Rosa", "MTARSO52L42F839B", "02071952", "F", "063049", "063064", "Via Roma 3", "01122026", codice);
+            Assert.Throws<ArgumentOutOfRangeException>(() => accesso("101"));
+            Assert.Throws<ArgumentNullException>(() => accesso(null));
+            Assert.Equal(210, MilleFlow.Galvevia.StruttureDati.AccessiPipp.Serialize(accesso("16")).Length);
+        }
+
+        [Fact]
+        public void Panoramiche_a_coppie_per_impegnativa_di_78_caratteri()
+        {
+            Func<string, PanoramicaParziale> farmaco = minsan => new PanoramicaParziale { CodiceRegionaleMedico = "12345", CodiceFiscalePaziente = "SPSCRI40C12F839A", CodiceMinsan = minsan, NumeroPezzi = 123, DataPrescrizione = new DateTime(2026, 11, 3) };
+            List<Panoramica> panoramiche = new LogicaImpegnative().GetPanoramiche(new List<List<PanoramicaParziale>>
+            {
+                new List<PanoramicaParziale> { farmaco("A"), farmaco("B"), farmaco("C") }, null, new List<PanoramicaParziale>(), new List<PanoramicaParziale> { farmaco("D") }
+            });
+            Assert.Equal(new[] { "A+B", "C+", "D+" }, panoramiche.Select(p => p.CodiceMinsan + "+" + p.SecondoCodiceMinsan));
+            string riga = panoramiche[1].GetString();
+            Assert.Equal(78, riga.Length);
+            Assert.Equal("12345" + "SPSCRI40C12F839A" + "03/11/2026" + "C".PadRight(10) + "     " + "0" + "12" + new string(' ', 15) + "0" + "  " + " " + new string(' ', 10), riga);
+        }
+
+        [Fact]
+        public void Tabelle_dei_codici_ppip()
+        {
+            foreach (PpipMMG ppip in Enum.GetValues(typeof(PpipMMG)).Cast<PpipMMG>().Where(p => p != PpipMMG.PARTECIPAZIONE_UVM))
+                Assert.Equal(ppip, Galvevia.Utils.MwToPpipMMG(Galvevia.Utils.PPIPtoMw(ppip)));
+            Assert.Equal(PpipMMG.SUCCESSIVE_MEDICAZIONI, Galvevia.Utils.MwToPpipMMG(Galvevia.Utils.PPIPtoMw(PpipMMG.PARTECIPAZIONE_UVM)));
+            Assert.Equal(PpipMMGAlsario.PRIMA_MEDICAZIONE, Galvevia.Utils.MwToPpipMMGAlsario("clSrCon_00695_0006"));
+            Assert.Null(Galvevia.Utils.MwToPpipMMGAlsario("clSrCon_00846_0002"));
+            Assert.Equal(PpipPediatra.CATETERISMO_VESCICALE, Galvevia.Utils.MwToPpipPediatra("clSrCon_00861_0002"));
+            Assert.Null(Galvevia.Utils.MwToPpipPediatra("cl244TB_00710_0748"));
+            Assert.Equal("", Galvevia.Utils.PPIPtoMw((PpipPediatra)0));
+        }
+
+        [Fact]
+        public void Date_di_settimana_e_mese()
+        {
+            var mercoledi = new DateTime(2026, 12, 9, 10, 30, 0);
+            Assert.Equal(new DateTime(2026, 12, 6, 10, 30, 0), mercoledi.GetFirstDayOfWeek());
+            Assert.Equal(new DateTime(2026, 12, 12, 10, 30, 0), mercoledi.GetLastDayOfWeek());
+            Assert.Equal(new DateTime(2026, 12, 6), new DateTime(2026, 12, 6).GetFirstDayOfWeek());
+            Assert.Equal(new DateTime(2026, 12, 1, 10, 30, 0), mercoledi.GetFirstDayOfMonth());
+            Assert.Equal(new DateTime(2024, 2, 29), new DateTime(2024, 2, 10).GetLastDayOfMonth());
+            Assert.Equal(new DateTime(2026, 1, 31), new DateTime(2026, 1, 31).GetLastDayOfMonth());
         }
     }
 }
