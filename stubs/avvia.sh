@@ -15,5 +15,9 @@ PGPASSWORD=milleflow psql -q -h localhost -U milleflow -d milleps -v regione="$r
 python3 stubs/cyvinia/servizio.py 8765 &
 servizio=$!
 trap 'kill $servizio' EXIT
-cd 002_MilleFlow/bin/Debug/net48
+# Mono hands the program's full path to it as its first argument, and a path that begins with /t,
+# /u, /p, /a or /m reads as an option: the program runs from a copy in /var/tmp/milleflow.
+rm -rf /var/tmp/milleflow
+cp -r 002_MilleFlow/bin/Debug/net48 /var/tmp/milleflow
+cd /var/tmp/milleflow
 MONO_IOMAP=all mono MilleFlow.exe "$@"

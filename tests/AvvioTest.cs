@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -13,12 +14,29 @@ namespace MilleFlow.Tests
     /// </summary>
     public class AvvioTest
     {
+        /// <summary>
+        /// Mono hands the program's full path to the window as its first argument, and a path that
+        /// begins with /t, /u, /p, /a or /m reads as an option: the host runs from a copy in /var/tmp.
+        /// </summary>
+        private static readonly Lazy<string> Cartella = new Lazy<string>(() =>
+        {
+            string copia = Path.Combine("/var/tmp", "milleflow-test-" + Guid.NewGuid().ToString("N"));
+            string origine = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string file in Directory.GetFiles(origine, "*", SearchOption.AllDirectories))
+            {
+                string destinazione = Path.Combine(copia, file.Substring(origine.Length));
+                Directory.CreateDirectory(Path.GetDirectoryName(destinazione));
+                File.Copy(file, destinazione);
+            }
+            return copia;
+        });
+
         private static Dictionary<string, string> Avvia(string regione, params string[] argomenti)
         {
             Banco.CaricaDb(regione);
             var info = new ProcessStartInfo("mono", "MilleFlow.Tests.exe " + string.Join(" ", argomenti.Select(a => "\"" + a + "\"")))
             {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                WorkingDirectory = Cartella.Value,
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             };
