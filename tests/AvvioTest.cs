@@ -20,11 +20,13 @@ namespace MilleFlow.Tests
         /// </summary>
         private static readonly Lazy<string> Cartella = new Lazy<string>(() =>
         {
-            string copia = Path.Combine("/var/tmp", "milleflow-test-" + Guid.NewGuid().ToString("N"));
-            string origine = AppDomain.CurrentDomain.BaseDirectory;
+            string copia = "/var/tmp/milleflow-test";
+            if (Directory.Exists(copia))
+                Directory.Delete(copia, true);
+            string origine = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             foreach (string file in Directory.GetFiles(origine, "*", SearchOption.AllDirectories))
             {
-                string destinazione = Path.Combine(copia, file.Substring(origine.Length));
+                string destinazione = copia + file.Substring(origine.Length);
                 Directory.CreateDirectory(Path.GetDirectoryName(destinazione));
                 File.Copy(file, destinazione);
             }

@@ -17,7 +17,12 @@ namespace MilleFlow.Tests
     /// <summary>The test bench: the stand-in database, the program's private parts, the log.</summary>
     static class Banco
     {
-        public static readonly string Radice = TrovaRadice();
+        private static readonly Lazy<string> radice = new Lazy<string>(TrovaRadice);
+
+        public static string Radice
+        {
+            get { return radice.Value; }
+        }
 
         private static string TrovaRadice()
         {
