@@ -11,7 +11,7 @@ regione=${1:?regione: CAM, PIE o TOS}
 shift
 [ -f 002_MilleFlow/bin/Debug/net48/MilleFlow.exe ] || dotnet build MilleFlow.sln
 bash stubs/db/prepara.sh
-PGPASSWORD=milleflow psql -q -h localhost -U milleflow -d milleps -v regione="$regione" -c "UPDATE pratica SET codice_regione = :'regione'"
+echo "UPDATE pratica SET codice_regione = :'regione'" | PGPASSWORD=milleflow psql -q -h localhost -U milleflow -d milleps -v regione="$regione"
 python3 stubs/cyvinia/servizio.py 8765 &
 servizio=$!
 trap 'kill $servizio' EXIT

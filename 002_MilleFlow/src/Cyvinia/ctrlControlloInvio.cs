@@ -288,6 +288,7 @@ namespace MilleFlow.Cyvinia
             this.dtgRegistrate.ReadOnly = true;
             this.dtgRegistrate.RowHeadersVisible = false;
             this.dtgRegistrate.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            this.bsPazienti.DataSource = typeof(Beans.Paziente);
             this.bsPazienti.CurrentChanged += new EventHandler(this.bsPazienti_CurrentChanged);
             this.Controls.Add(this.dtgRegistrate);
             this.Controls.Add(this.dtgAutorizzate);
@@ -302,7 +303,7 @@ namespace MilleFlow.Cyvinia
 
         private static DataGridViewTextBoxColumn Colonna(string proprieta, string intestazione)
         {
-            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells };
+            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill };
         }
     }
 }

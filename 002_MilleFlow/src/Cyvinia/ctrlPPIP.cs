@@ -249,6 +249,7 @@ namespace MilleFlow.Cyvinia
             this.dtgPpip.Dock = DockStyle.Fill;
             this.dtgPpip.ReadOnly = true;
             this.dtgPpip.RowHeadersVisible = false;
+            this.bsPazienti.DataSource = typeof(Beans.Paziente);
             this.bsPazienti.CurrentChanged += new EventHandler(this.bsPazienti_CurrentChanged);
             this.Controls.Add(this.dtgPpip);
             this.Controls.Add(this.dtgPazienti);
@@ -262,7 +263,7 @@ namespace MilleFlow.Cyvinia
 
         private static DataGridViewTextBoxColumn Colonna(string proprieta, string intestazione)
         {
-            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells };
+            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill };
         }
     }
 }

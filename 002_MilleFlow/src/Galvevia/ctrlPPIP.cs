@@ -325,6 +325,7 @@ namespace MilleFlow.Galvevia
             this.dtgPpip.Dock = DockStyle.Fill;
             this.dtgPpip.ReadOnly = true;
             this.dtgPpip.RowHeadersVisible = false;
+            this.bsAssistiti.DataSource = typeof(Assistito59Bis);
             this.bsAssistiti.CurrentChanged += new EventHandler(this.bsAssistiti_CurrentChanged);
             this.Controls.Add(this.dtgPpip);
             this.Controls.Add(this.dtgAssistiti);
@@ -338,7 +339,7 @@ namespace MilleFlow.Galvevia
 
         private static DataGridViewTextBoxColumn Colonna(string proprieta, string intestazione)
         {
-            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells };
+            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill };
         }
     }
 }
