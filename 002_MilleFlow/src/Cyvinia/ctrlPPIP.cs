@@ -125,6 +125,10 @@ namespace MilleFlow.Cyvinia
             {
                 CyviniaManager manager = new CyviniaManager(medico, logica);
                 manager.Inizializza();
+                if (!manager.IsInizializzato())
+                {
+                    throw new Exception("Il manager non è stato correttamente inizializzato.");
+                }
                 CyviniaTranscoder transcoder = new CyviniaTranscoder();
                 foreach (Beans.Paziente paziente in pazienti)
                 {
