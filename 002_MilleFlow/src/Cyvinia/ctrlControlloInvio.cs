@@ -260,9 +260,9 @@ namespace MilleFlow.Cyvinia
             this.cmdElimina.Click += new EventHandler(this.cmdElimina_Click);
             this.dtgPazienti.AllowUserToAddRows = false;
             this.dtgPazienti.AutoGenerateColumns = false;
-            this.dtgPazienti.Columns.Add(Colonna("Cognome", "Cognome"));
-            this.dtgPazienti.Columns.Add(Colonna("Nome", "Nome"));
-            this.dtgPazienti.Columns.Add(Colonna("CodiceFiscale", "Codice Fiscale"));
+            this.dtgPazienti.Columns.Add(Griglie.Colonna("Cognome", "Cognome"));
+            this.dtgPazienti.Columns.Add(Griglie.Colonna("Nome", "Nome"));
+            this.dtgPazienti.Columns.Add(Griglie.Colonna("CodiceFiscale", "Codice Fiscale"));
             this.dtgPazienti.DataSource = this.bsPazienti;
             this.dtgPazienti.Dock = DockStyle.Top;
             this.dtgPazienti.ReadOnly = true;
@@ -271,19 +271,19 @@ namespace MilleFlow.Cyvinia
             this.dtgPazienti.Size = new Size(710, 110);
             this.dtgAutorizzate.AllowUserToAddRows = false;
             this.dtgAutorizzate.AutoGenerateColumns = false;
-            this.dtgAutorizzate.Columns.Add(Colonna("COD", "Autorizzata"));
-            this.dtgAutorizzate.Columns.Add(Colonna("DESCRIZIONE", "Descrizione"));
-            this.dtgAutorizzate.Columns.Add(Colonna("D_INIZIO", "Dal"));
-            this.dtgAutorizzate.Columns.Add(Colonna("D_FINE", "Al"));
+            this.dtgAutorizzate.Columns.Add(Griglie.Colonna("COD", "Autorizzata"));
+            this.dtgAutorizzate.Columns.Add(Griglie.Colonna("DESCRIZIONE", "Descrizione"));
+            this.dtgAutorizzate.Columns.Add(Griglie.Colonna("D_INIZIO", "Dal"));
+            this.dtgAutorizzate.Columns.Add(Griglie.Colonna("D_FINE", "Al"));
             this.dtgAutorizzate.Dock = DockStyle.Top;
             this.dtgAutorizzate.ReadOnly = true;
             this.dtgAutorizzate.RowHeadersVisible = false;
             this.dtgAutorizzate.Size = new Size(710, 110);
             this.dtgRegistrate.AllowUserToAddRows = false;
             this.dtgRegistrate.AutoGenerateColumns = false;
-            this.dtgRegistrate.Columns.Add(Colonna("DATA_VISITA", "Registrata il"));
-            this.dtgRegistrate.Columns.Add(Colonna("COD", "Codice"));
-            this.dtgRegistrate.Columns.Add(Colonna("DES", "Descrizione"));
+            this.dtgRegistrate.Columns.Add(Griglie.Colonna("DATA_VISITA", "Registrata il"));
+            this.dtgRegistrate.Columns.Add(Griglie.Colonna("COD", "Codice"));
+            this.dtgRegistrate.Columns.Add(Griglie.Colonna("DES", "Descrizione"));
             this.dtgRegistrate.Dock = DockStyle.Fill;
             this.dtgRegistrate.ReadOnly = true;
             this.dtgRegistrate.RowHeadersVisible = false;
@@ -299,11 +299,6 @@ namespace MilleFlow.Cyvinia
             this.Size = new Size(710, 453);
             this.Load += new EventHandler(this.ctrlControlloInvio_Load);
             this.ResumeLayout(false);
-        }
-
-        private static DataGridViewTextBoxColumn Colonna(string proprieta, string intestazione)
-        {
-            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill };
         }
     }
 }

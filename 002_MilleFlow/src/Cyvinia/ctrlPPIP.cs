@@ -59,7 +59,7 @@ namespace MilleFlow.Cyvinia
         /// <summary>Opens on the whole previous month and on the PPIP not yet sent.</summary>
         private void ctrlPPIP_Load(object sender, EventArgs e)
         {
-            DateTime inizio = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
+            DateTime inizio = DateTime.Today.GetFirstDayOfMonth().AddMonths(-1);
             dtpDal.Value = inizio;
             dtpFino.Value = inizio.GetLastDayOfMonth();
             cboEstrazione.Items.AddRange(new object[] { "Da inviare", "Inviati", "Inviati senza errori bloccanti", "Inviati con errori" });
@@ -236,9 +236,9 @@ namespace MilleFlow.Cyvinia
             this.cmdStampa.Click += new EventHandler(this.cmdStampa_Click);
             this.dtgPazienti.AllowUserToAddRows = false;
             this.dtgPazienti.AutoGenerateColumns = false;
-            this.dtgPazienti.Columns.Add(Colonna("Cognome", "Cognome"));
-            this.dtgPazienti.Columns.Add(Colonna("Nome", "Nome"));
-            this.dtgPazienti.Columns.Add(Colonna("CodiceFiscale", "Codice Fiscale"));
+            this.dtgPazienti.Columns.Add(Griglie.Colonna("Cognome", "Cognome"));
+            this.dtgPazienti.Columns.Add(Griglie.Colonna("Nome", "Nome"));
+            this.dtgPazienti.Columns.Add(Griglie.Colonna("CodiceFiscale", "Codice Fiscale"));
             this.dtgPazienti.DataSource = this.bsPazienti;
             this.dtgPazienti.Dock = DockStyle.Top;
             this.dtgPazienti.ReadOnly = true;
@@ -247,9 +247,9 @@ namespace MilleFlow.Cyvinia
             this.dtgPazienti.Size = new Size(710, 173);
             this.dtgPpip.AllowUserToAddRows = false;
             this.dtgPpip.AutoGenerateColumns = false;
-            this.dtgPpip.Columns.Add(Colonna("DataEffettuazione", "Data PPIP"));
-            this.dtgPpip.Columns.Add(Colonna("Descrizione", "Prestazione"));
-            this.dtgPpip.Columns.Add(Colonna("Stato", "Stato"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("DataEffettuazione", "Data PPIP"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("Descrizione", "Prestazione"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("Stato", "Stato"));
             this.dtgPpip.Dock = DockStyle.Fill;
             this.dtgPpip.ReadOnly = true;
             this.dtgPpip.RowHeadersVisible = false;
@@ -263,11 +263,6 @@ namespace MilleFlow.Cyvinia
             this.Size = new Size(710, 453);
             this.Load += new EventHandler(this.ctrlPPIP_Load);
             this.ResumeLayout(false);
-        }
-
-        private static DataGridViewTextBoxColumn Colonna(string proprieta, string intestazione)
-        {
-            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill };
         }
     }
 }

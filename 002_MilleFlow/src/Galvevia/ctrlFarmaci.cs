@@ -53,7 +53,7 @@ namespace MilleFlow.Galvevia
         /// <summary>Opens on the whole previous month.</summary>
         private void ctrlFarmaci_Load(object sender, EventArgs e)
         {
-            DateTime inizio = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
+            DateTime inizio = DateTime.Today.GetFirstDayOfMonth().AddMonths(-1);
             dtpDal.Value = inizio;
             dtpFino.Value = inizio.GetLastDayOfMonth();
             cmdEsporta.Enabled = false;

@@ -61,7 +61,7 @@ namespace MilleFlow.Galvevia
         /// <summary>Opens on the whole previous month.</summary>
         private void ctrlPPIP_Load(object sender, EventArgs e)
         {
-            DateTime inizio = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
+            DateTime inizio = DateTime.Today.GetFirstDayOfMonth().AddMonths(-1);
             dtpDal.Value = inizio;
             dtpFino.Value = inizio.GetLastDayOfMonth();
             cmdExport.Enabled = false;
@@ -306,10 +306,10 @@ namespace MilleFlow.Galvevia
             this.cmdStampa.Click += new EventHandler(this.cmdStampa_Click);
             this.dtgAssistiti.AllowUserToAddRows = false;
             this.dtgAssistiti.AutoGenerateColumns = false;
-            this.dtgAssistiti.Columns.Add(Colonna("Cognome", "Cognome"));
-            this.dtgAssistiti.Columns.Add(Colonna("Nome", "Nome"));
-            this.dtgAssistiti.Columns.Add(Colonna("CodiceFiscale", "Codice Fiscale"));
-            this.dtgAssistiti.Columns.Add(Colonna("PpiPipAttivo", "PPIP"));
+            this.dtgAssistiti.Columns.Add(Griglie.Colonna("Cognome", "Cognome"));
+            this.dtgAssistiti.Columns.Add(Griglie.Colonna("Nome", "Nome"));
+            this.dtgAssistiti.Columns.Add(Griglie.Colonna("CodiceFiscale", "Codice Fiscale"));
+            this.dtgAssistiti.Columns.Add(Griglie.Colonna("PpiPipAttivo", "PPIP"));
             this.dtgAssistiti.DataSource = this.bsAssistiti;
             this.dtgAssistiti.Dock = DockStyle.Top;
             this.dtgAssistiti.ReadOnly = true;
@@ -318,10 +318,10 @@ namespace MilleFlow.Galvevia
             this.dtgAssistiti.Size = new Size(710, 173);
             this.dtgPpip.AllowUserToAddRows = false;
             this.dtgPpip.AutoGenerateColumns = false;
-            this.dtgPpip.Columns.Add(Colonna("DataEffettuazione", "Data"));
-            this.dtgPpip.Columns.Add(Colonna("NomePrestazione", "Prestazione"));
-            this.dtgPpip.Columns.Add(Colonna("Codice", "Codice"));
-            this.dtgPpip.Columns.Add(Colonna("Stato", "Stato"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("DataEffettuazione", "Data"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("NomePrestazione", "Prestazione"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("Codice", "Codice"));
+            this.dtgPpip.Columns.Add(Griglie.Colonna("Stato", "Stato"));
             this.dtgPpip.Dock = DockStyle.Fill;
             this.dtgPpip.ReadOnly = true;
             this.dtgPpip.RowHeadersVisible = false;
@@ -335,11 +335,6 @@ namespace MilleFlow.Galvevia
             this.Size = new Size(710, 453);
             this.Load += new EventHandler(this.ctrlPPIP_Load);
             this.ResumeLayout(false);
-        }
-
-        private static DataGridViewTextBoxColumn Colonna(string proprieta, string intestazione)
-        {
-            return new DataGridViewTextBoxColumn { DataPropertyName = proprieta, HeaderText = intestazione, Name = proprieta, AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill };
         }
     }
 }
