@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using MilleFlow.Utilita;
 using Npgsql;
 using Xunit;
 
@@ -149,12 +150,14 @@ namespace MilleFlow.Tests
 
     /// <summary>
     /// Answers the program's modal dialogs from a timer on the UI thread: every message box is noted
-    /// and answered, other forms are handed to Altro.
+    /// and answered after a user's moment, other forms are handed to Altro. A wait window left open
+    /// after it was told to close is an error, and is closed.
     /// </summary>
     sealed class Risponditore : IDisposable
     {
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-        private readonly HashSet<Form> visti = new HashSet<Form>();
+        private readonly Dictionary<Form, Stopwatch> visti = new Dictionary<Form, Stopwatch>();
+        private int attesaFerma;
 
         public readonly List<string> Messaggi = new List<string>();
         public readonly List<Exception> Errori = new List<Exception>();
@@ -179,22 +182,32 @@ namespace MilleFlow.Tests
 
         private void Rispondi()
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            List<Form> modali = Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList();
+            foreach (Form form in modali)
             {
-                if (!form.Modal || !visti.Add(form))
+                bool messaggio = form.GetType().Name == "MessageBoxForm";
+                Stopwatch aperto;
+                if (!visti.TryGetValue(form, out aperto))
                 {
-                    continue;
+                    visti.Add(form, aperto = Stopwatch.StartNew());
+                    if (!messaggio)
+                    {
+                        Altro(form);
+                    }
                 }
-                if (form.GetType().Name == "MessageBoxForm")
+                if (messaggio && form.DialogResult == DialogResult.None && aperto.ElapsedMilliseconds >= 300)
                 {
                     string testo = (string)form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
                     Messaggi.Add(testo);
                     form.DialogResult = Risposta(testo);
                 }
-                else
-                {
-                    Altro(form);
-                }
+            }
+            PleaseWaitDlg attesa = modali.OfType<PleaseWaitDlg>().FirstOrDefault(f => f.ShouldCloseNow);
+            attesaFerma = attesa != null && modali.All(f => f is PleaseWaitDlg) ? attesaFerma + 1 : 0;
+            if (attesaFerma == 20)
+            {
+                Errori.Add(new InvalidOperationException("La finestra di attesa resta aperta"));
+                attesa.Close();
             }
         }
 

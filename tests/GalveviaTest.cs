@@ -36,6 +36,11 @@ namespace MilleFlow.Tests
                 Banco.Clicca(schermo, "btn_estrai");
                 assistiti = Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti");
                 Assert.Equal("V_C5", assistiti.Single().Visite.Single().IdPrestazioneOvisita);
+
+                Banco.Campo<ComboBox>(schermo, "cbo_source").SelectedIndex = 1;
+                Banco.Clicca(schermo, "btn_estrai");
+                Assert.Empty(Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti"));
+                Assert.Equal("Nessun Dato trovato", programma.Dialoghi.Messaggi.Last());
             }
         }
 

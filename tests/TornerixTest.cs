@@ -32,19 +32,23 @@ namespace MilleFlow.Tests
                 Assert.Equal("Lombardi", pazienti.Rows[0].Cells["Cognome"].FormattedValue);
                 Assert.Equal("Ambulatoriale", ppip.Rows[0].Cells["descrprestazione"].FormattedValue);
 
+                Banco.Clicca(schermo, "cmdStampaPPIP");
+                Assert.Contains("Unlock Error", log());
+
                 string file = Path.Combine(cartella, "prova.xml");
+                programma.Dialoghi.Risposta = testo => DialogResult.Yes;
                 Banco.Chiama(schermo, "EsportaXml", file);
                 string[] righe = File.ReadAllLines(file);
                 string data = Mese.AddDays(2).ToString("yyyy-MM-dd");
                 Assert.Equal("00060000" + "123456" + "PPI001    " + data + data + "00000000" + "00000000000000012345" + "MRTGRG38H18D612H" + new string(' ', 32), righe[1]);
                 Assert.Equal(120, righe[0].Length);
                 Assert.Equal(new[] { "P_T3", "P_T4", "P_T5", "P_T6", "P_T7", "P_T8" }, Banco.Attive("MED_TOS_1"));
+                // The list is reloaded after the export: nothing is left, and the wait window closes.
+                Assert.Equal("Non ci sono elementi da esportare", programma.Dialoghi.Messaggi.Last());
+                Assert.Empty(pazienti.Rows);
 
                 Banco.Chiama(schermo, "EsportaXml", file);
                 Assert.Single(Directory.GetFiles(cartella, "PA*_prova.xml"));
-
-                Banco.Clicca(schermo, "cmdStampaPPIP");
-                Assert.Contains("Unlock Error", log());
             }
         }
 

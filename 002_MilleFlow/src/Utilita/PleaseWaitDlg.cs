@@ -28,9 +28,10 @@ namespace MilleFlow.Utilita
 
         private void tmrControllo_Tick(object sender, EventArgs e)
         {
-            if (shouldCloseNow)
+            // A message box shown before the window closes runs its own loop, where Close does
+            // nothing: the timer goes on until the window really is closed.
+            if (shouldCloseNow && Visible)
             {
-                tmrControllo.Stop();
                 Close();
             }
         }
@@ -60,6 +61,7 @@ namespace MilleFlow.Utilita
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "MilleFlow";
             this.Load += (sender, e) => this.tmrControllo.Start();
+            this.FormClosed += (sender, e) => this.tmrControllo.Stop();
             this.ResumeLayout(false);
         }
     }
