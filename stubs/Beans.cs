@@ -163,6 +163,7 @@ namespace Beans
         public string ComuneNascitaCodiceIstat { get; set; }
         public string ComuneNascitaCodiceCatastale { get; set; }
         public string ComuneDomicilioCodiceIstat { get; set; }
+        public string ComuneDomicilioCodiceCatastale { get; set; }
         public string IndirizzoDomicilio { get; set; }
         public object Sesso { get; set; }
         public object LivelloPrivacy { get; set; }

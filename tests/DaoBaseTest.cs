@@ -99,7 +99,7 @@ namespace MilleFlow.Tests
             proxy.DebugLogManager.LogFile("senza estensione", "nome", true);
             Assert.Null(Log("nome"));
             proxy.DebugLogManager.Warn("messaggio nominato", "DAOBASE.Prova");
-            Assert.Contains("DAOBASE.Prova messaggio nominato", Log("DAOBASE.log"));
+            Assert.Contains("WARN DAOBASE.Prova messaggio nominato", Log("DAOBASE.log"));
         }
 
         [Fact]
@@ -153,13 +153,15 @@ namespace MilleFlow.Tests
         public void Cache_dei_token()
         {
             ITokenManager token = proxy.TokenManager;
-            token.PutToken("primo", "nome", "CF", DateTime.Now);
-            token.PutToken("secondo", "nome", "CF", DateTime.Now);
+            token.PutToken("primo", "nome", "CF", DateTime.Now.AddMinutes(5));
+            token.PutToken("secondo", "nome", "CF", DateTime.Now.AddMinutes(5));
             Assert.Equal("secondo", token.GetToken<string>("nome", "CF"));
             Assert.Null(token.GetToken<string>("nome", "ALTRO"));
             Assert.Throws<InvalidCastException>(() => token.GetToken<Uri>("nome", "CF"));
             Assert.True(token.RemoveToken("nome", "CF"));
             Assert.True(token.RemoveToken("nome", "CF"));
+            Assert.Null(token.GetToken<string>("nome", "CF"));
+            token.PutToken("scaduto", "nome", "CF", DateTime.Now.AddSeconds(-1));
             Assert.Null(token.GetToken<string>("nome", "CF"));
         }
 
@@ -200,6 +202,7 @@ namespace MilleFlow.Tests
             Assert.Equal(240, primo.Authentication.ValidMinutes);
             Assert.Same(primo, SoapConfigurationManager.GetSamlAssertion("SAML", "ALTRO", "RSSMRA60A01F839X", null, credenziali, medico));
             Assert.NotSame(primo, SoapConfigurationManager.GetSamlAssertion("SAML", "CTX", "RSSMRA60A01F839X", "BRNFNC45A15L219E", credenziali, medico));
+            Assert.Equal("VRDNNA65B41F839Y", SoapConfigurationManager.GetSamlAssertion("SAML", "CTX", "VRDNNA65B41F839Y", null, credenziali, medico).Authentication.Subject);
 
             Imposta(@"mw_gate\SAML", "auth_valid_min", "molti");
             Assert.Throws<FormatException>(() => SoapConfigurationManager.LoadConfigurationForGetSamlAssertion("SAML", "150", "201"));

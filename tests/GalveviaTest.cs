@@ -31,6 +31,8 @@ namespace MilleFlow.Tests
                 var assistiti = Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti");
                 Assert.Equal(new[] { "Amato", "Esposito" }, assistiti.Select(a => a.Cognome));
                 Assert.Equal(new[] { "V_C1", "V_C2" }, assistiti[1].Visite.Select(v => v.IdPrestazioneOvisita));
+                // Born in Napoli, domiciled in Pozzuoli: the domicile keeps the birth town's code.
+                Assert.Equal(new[] { "F839", "G964" }, new[] { assistiti[1].ComuneNascitaCodiceCatastale, assistiti[1].ComuneDomicilioCodiceCatastale });
 
                 Banco.Campo<ComboBox>(schermo, "cbo_source").SelectedIndex = 2;
                 Banco.Clicca(schermo, "btn_estrai");
@@ -41,6 +43,21 @@ namespace MilleFlow.Tests
                 Banco.Clicca(schermo, "btn_estrai");
                 Assert.Empty(Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti"));
                 Assert.Equal("Nessun Dato trovato", programma.Dialoghi.Messaggi.Last());
+
+                // A query that fails is shown, and the previous results are not left as current.
+                Banco.Campo<ComboBox>(schermo, "cbo_source").SelectedIndex = 0;
+                Banco.Clicca(schermo, "btn_estrai");
+                Banco.Esegui("ALTER TABLE ppip RENAME TO ppip_assente");
+                try
+                {
+                    Banco.Clicca(schermo, "btn_estrai");
+                }
+                finally
+                {
+                    Banco.Esegui("ALTER TABLE ppip_assente RENAME TO ppip");
+                }
+                Assert.Contains(programma.Dialoghi.Messaggi, m => m.Contains("ppip"));
+                Assert.Empty(Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti"));
             }
         }
 
@@ -91,6 +108,10 @@ namespace MilleFlow.Tests
                 Assert.DoesNotContain("V_C1", Banco.Attive("MED_CAM_1"));
                 Assert.DoesNotContain("V_C3", Banco.Attive("MED_CAM_1"));
                 Assert.Contains("V_C2", Banco.Attive("MED_CAM_1"));
+
+                // A file that cannot be written is reported as an error.
+                Banco.Chiama(schermo, "NullificaAccessi", Path.Combine(cartella, "mancante", "ACCESSI_REPLICATE_DB_NEW_GOVERNANCE.txt"));
+                Assert.EndsWith(" Rilevanti errori nel log", programma.Dialoghi.Messaggi[2]);
 
                 Banco.Clicca(schermo, "btnReport");
                 Assert.Contains("Failed to unlock DebenuPDFLibraryDLL1014.dll", log());

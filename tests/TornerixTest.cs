@@ -28,6 +28,7 @@ namespace MilleFlow.Tests
                 Banco.Clicca(schermo, "cmdVisualizzaPPIP");
                 var assistiti = Banco.Campo<List<Assistito59Bis>>(schermo, "assistiti");
                 Assert.Equal(new[] { "Lombardi:P_T2", "Martini:P_T1" }, assistiti.Select(a => a.Cognome + ":" + string.Join("|", a.Ppips.Select(p => p.IdPrestazioneOvisita))));
+                Assert.Equal(new[] { "G999", "D612" }, new[] { assistiti[0].ComuneNascitaCodiceCatastale, assistiti[0].ComuneDomicilioCodiceCatastale });
                 DataGridView pazienti = Banco.Campo<DataGridView>(schermo, "dtgAssistiti"), ppip = Banco.Campo<DataGridView>(schermo, "dtgPpip");
                 Assert.Equal("Lombardi", pazienti.Rows[0].Cells["Cognome"].FormattedValue);
                 Assert.Equal("Ambulatoriale", ppip.Rows[0].Cells["descrprestazione"].FormattedValue);
@@ -49,6 +50,25 @@ namespace MilleFlow.Tests
 
                 Banco.Chiama(schermo, "EsportaXml", file);
                 Assert.Single(Directory.GetFiles(cartella, "PA*_prova.xml"));
+
+                // A file that cannot be written is reported, and so is a list that cannot be read.
+                Banco.Campo<ComboBox>(schermo, "cboTipo").SelectedIndex = 2;
+                Banco.Clicca(schermo, "cmdVisualizzaPPIP");
+                Banco.Chiama(schermo, "EsportaXml", Path.Combine(cartella, "mancante", "prova.xml"));
+                Assert.Contains(programma.Dialoghi.Messaggi, m => m.EndsWith("\nSi sono verificati errori durante l'esportazione"));
+                Banco.Esegui("UPDATE ppip SET attivo = true");
+                Banco.Clicca(schermo, "cmdVisualizzaPPIP");
+                Banco.Esegui("ALTER TABLE ppip RENAME TO ppip_assente");
+                try
+                {
+                    Banco.Clicca(schermo, "cmdVisualizzaPPIP");
+                }
+                finally
+                {
+                    Banco.Esegui("ALTER TABLE ppip_assente RENAME TO ppip");
+                }
+                Assert.Contains(programma.Dialoghi.Messaggi, m => m.Contains("ppip"));
+                Assert.Empty(pazienti.Rows);
             }
         }
 

@@ -38,12 +38,13 @@ namespace MilleFlow
 
             // Index 0 is the program path, so it is also read through the switch. Every argument
             // is a two-character prefix with the value right after it, e.g. "/umario" sets
-            // username to "mario". A repeated option keeps the last value.
+            // username to "mario"; a shorter argument matches no option. A repeated option keeps
+            // the last value.
             if (commandLineArgs.Length > 1)
             {
                 foreach (string s in commandLineArgs)
                 {
-                    switch (s.Substring(0, 2))
+                    switch (s.Substring(0, Math.Min(2, s.Length)))
                     {
                         case "/u":
                             username = s.Substring(2);

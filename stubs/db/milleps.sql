@@ -80,7 +80,7 @@ INSERT INTO utenti VALUES
  ('MED_TOS_3', '4D45445F544F535F33', 'ricci',   'ricci1',   'Ricci',   'Sara',    'RCCSRA73P41D612R', '090', NULL,  '08', '345678', 'MedicinaGenerale');
 
 INSERT INTO pazienti VALUES
- ('PAZ_C1', 'MED_CAM_1', 'Esposito', 'Ciro',     '1940-03-12', 'SPSCRI40C12F839A', 'M', 'Napoli',   '063049', 'F839', 'Via Toledo', '10', '063049', 'F839', 'Via Toledo', '10', '063049', 'F839', true,  0, 'ASL00010001'),
+ ('PAZ_C1', 'MED_CAM_1', 'Esposito', 'Ciro',     '1940-03-12', 'SPSCRI40C12F839A', 'M', 'Napoli',   '063049', 'F839', 'Via Toledo', '10', '063060', 'G964', 'Via Toledo', '10', '063049', 'F839', true,  0, 'ASL00010001'),
  ('PAZ_C2', 'MED_CAM_1', 'Amato',    'Rosa',     '1952-07-02', 'MTARSO52L42F839B', 'F', 'Napoli',   '063049', 'F839', NULL,        NULL, NULL,     NULL,   'Via Roma',   '3',  '063064', 'G309', true,  0, 'ASL00010002'),
  ('PAZ_C3', 'MED_CAM_1', 'Russo',    'Gennaro',  '1961-11-20', 'RSSGNR61S20F839C', 'M', 'Salerno',  '065116', 'H703', 'Via Duomo', '5',  '065116', 'H703', 'Via Duomo',  '5',  '065116', 'H703', false, 0, NULL),
  ('PAZ_C4', 'MED_CAM_2', 'Greco',    'Luca',     '2015-05-05', 'GRCLCU15E05F839D', 'M', 'Napoli',   '063049', 'F839', 'Via Chiaia', '8',  '063049', 'F839', 'Via Chiaia', '8',  '063049', 'F839', true,  0, 'ASL00020001'),

@@ -249,7 +249,7 @@ namespace DAO_BASE
                 string confPath = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logCfg"), repoName + ".log.xml");
                 log4net.Repository.ILoggerRepository repo = InternalGetRepo(repoName, overwriteFileConfPath);
                 log4net.ILog logger = log4net.LogManager.GetLogger(repoName, loggerName);
-                LogCore(logString, logger, repo, confPath);
+                LogCore(logString, logger, repo, confPath, false, logLevel);
             }
             catch (Exception ex)
             {
@@ -258,12 +258,29 @@ namespace DAO_BASE
 
         /// <summary>
         /// Reconfigures the repository from confPath on every call, so edits to the XML file are
-        /// picked up before each write. Every message is written at Info level.
+        /// picked up before each write. The message is written at logLevel, Info by default.
         /// </summary>
-        static private void LogCore(string logString, log4net.ILog logger, log4net.Repository.ILoggerRepository repo, string confPath, bool flush = false)
+        static private void LogCore(string logString, log4net.ILog logger, log4net.Repository.ILoggerRepository repo, string confPath, bool flush = false, LogLevel logLevel = LogLevel.INFO)
         {
             log4net.Config.XmlConfigurator.ConfigureAndWatch(repo, new FileInfo(confPath));
-            logger.Info(logString);
+            switch (logLevel)
+            {
+                case LogLevel.DEBUG:
+                    logger.Debug(logString);
+                    break;
+                case LogLevel.WARN:
+                    logger.Warn(logString);
+                    break;
+                case LogLevel.ERROR:
+                    logger.Error(logString);
+                    break;
+                case LogLevel.FATAL:
+                    logger.Fatal(logString);
+                    break;
+                default:
+                    logger.Info(logString);
+                    break;
+            }
             if (flush)
             {
                 ((log4net.Repository.Hierarchy.Logger)((log4net.Core.ILoggerWrapper)logger).Logger).RemoveAllAppenders();

@@ -6,13 +6,13 @@ using System.Collections.Generic;
 namespace DAO_BASE
 {
     /// <summary>
-    /// An in-memory token cache keyed by name and cf. It is not thread-safe, and Expires is
-    /// accepted but never checked.
+    /// An in-memory token cache keyed by name and cf. It is not thread-safe; a token is no longer
+    /// returned once its Expires has passed.
     /// </summary>
     public class MemoryTokenManager : ITokenManager
     {
 
-        Dictionary<string, object> tokensMap = new Dictionary<string, object>();
+        Dictionary<string, KeyValuePair<object, DateTime>> tokensMap = new Dictionary<string, KeyValuePair<object, DateTime>>();
 
         public T GetToken<T>(string tokenName, string cf)
         {
@@ -20,10 +20,10 @@ namespace DAO_BASE
             // The parts are joined with "_", so "a_b" plus "c" and "a" plus "b_c" map to the same
             // key "a_b_c".
             string key = tokenName + "_" + cf;
-            if (tokensMap.ContainsKey(key))
+            if (tokensMap.ContainsKey(key) && tokensMap[key].Value > DateTime.Now)
             {
                 // Throws InvalidCastException if the stored token is not of type T.
-                ret = (T)tokensMap[key];
+                ret = (T)tokensMap[key].Key;
             }
             return ret;
         }
@@ -37,7 +37,7 @@ namespace DAO_BASE
             {
                 tokensMap.Remove(key);
             }
-            tokensMap.Add(key, token);
+            tokensMap.Add(key, new KeyValuePair<object, DateTime>(token, Expires));
             return true;
         }
 

@@ -77,8 +77,8 @@ namespace DAO_BASE
                 // Get date from time synchronization server
                 DateTime time_sync_date = SoapBaseClient.time_sync2(server_name);
 
-                // Generate token anyway
-                string key_token = "secToken_" + projectId + "_" + requestContext + (cfAssistitoCorrente?.Length > 0 ? $"_{cfAssistitoCorrente}" : string.Empty);
+                // Generate token anyway; the token asserts the logged-in user, so it is cached per user
+                string key_token = "secToken_" + projectId + "_" + requestContext + "_" + cfUtenteCorrente + (cfAssistitoCorrente?.Length > 0 ? $"_{cfAssistitoCorrente}" : string.Empty);
 
                 //Vedo se posso già recuperare il token
                 result = ManagerProxy.getInstance().TokenManager.GetToken<SoapSecurityToken>(key_token, intestatarioCredenzialiSAML.CodiceFiscale);

@@ -105,9 +105,10 @@ namespace MilleFlow.Cyvinia
 
                     PPIP_Controls.SetMedico(medicoCorrente, this.cyviniaLogica);
                     Controlli_Controls.Initialize(medicoCorrente, this.cyviniaLogica);
-                    // The ASL code is appended on every call, and credentialsMenu_Click calls this
-                    // again, so the title can show it more than once.
-                    mainForm.Text += " - ASL " + utente.CodiceAsl;
+                    // credentialsMenu_Click calls this again, so the ASL code is appended only when
+                    // the title does not show it yet.
+                    if (!mainForm.Text.EndsWith(" - ASL " + utente.CodiceAsl))
+                        mainForm.Text += " - ASL " + utente.CodiceAsl;
 
             }
             catch
@@ -256,7 +257,7 @@ namespace MilleFlow.Cyvinia
                 username = utente.CodiceRegionale;
             }
             
-            frmCredenzialiCyvinia inserimento = new frmCredenzialiCyvinia(username, result.Value);
+            using (frmCredenzialiCyvinia inserimento = new frmCredenzialiCyvinia(username, result.Value))
 			if (inserimento.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
 				string usr = inserimento.Username;

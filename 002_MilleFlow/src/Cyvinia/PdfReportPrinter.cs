@@ -27,10 +27,9 @@ namespace MilleFlow.Cyvinia
         /// </summary>
         public void Make_reportPPIP(Dictionary<string, List<Beans.PPIP>> assistiti, List<Beans.Paziente> pazienti, string title, string startupPath, DateTime dpDataDa, DateTime dpDataA)
         {
-            // The timestamp is built from day, minute, hour, minute and second with no month or
-            // year, so two reports made in different months at the same day and time get the same
-            // name.
-            string pdfFile = Path.Combine(startupPath, "stampapdf" + DateTime.Now.ToString("ddmmhhmmss") + ".pdf");
+            // The timestamp runs from the year down to the second on the 24-hour clock, so only two
+            // reports made within the same second get the same name.
+            string pdfFile = Path.Combine(startupPath, "stampapdf" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf");
             DebenuPDFLibraryDLL1014.PDFLibrary QuickPdf = new DebenuPDFLibraryDLL1014.PDFLibrary(Path.Combine(startupPath, "libs","DebenuPDFLibraryDLL1014.dll"));
 
             //Checks if the library has loaded properly 
@@ -98,11 +97,11 @@ namespace MilleFlow.Cyvinia
                     // The column x positions are shared by the header, the patient rows and the
                     // repeated header on new pages, so change all three together.
                     int offset = 10;
-                    QuickPdf.DrawText(15 + offset, y_axis, "Data PPIP");
+                    QuickPdf.DrawText(15 + offset, y_axis, "Cognome");
                     QuickPdf.DrawText(95 + offset, y_axis, "Nome");
-                    QuickPdf.DrawText(175 + offset, y_axis, "C.F.");
-                    QuickPdf.DrawText(235 + offset, y_axis, "Tessera S.");
-                    QuickPdf.DrawText(320 + offset + 10, y_axis, "Data prenotazione");
+                    QuickPdf.DrawText(175 + offset, y_axis, "Data Nascita");
+                    QuickPdf.DrawText(235 + offset, y_axis, "C.F.");
+                    QuickPdf.DrawText(320 + offset + 10, y_axis, "Data PPIP");
                     QuickPdf.DrawText(375 + offset + 10, y_axis, "Codice PPIP");
                     QuickPdf.DrawText(480 + offset + 10, y_axis, "SPI");
                     QuickPdf.DrawText(510 + offset + 10, y_axis, "Stato");
@@ -207,11 +206,11 @@ namespace MilleFlow.Cyvinia
                                 QuickPdf.DrawBox(x_axis, y_axis, pagewidth - x_axis * 2, 15, 0);
                                 y_axis = y_axis + 8;
 
-                                QuickPdf.DrawText(15 + offset, y_axis, "Data PPIP");
+                                QuickPdf.DrawText(15 + offset, y_axis, "Cognome");
                                 QuickPdf.DrawText(95 + offset, y_axis, "Nome");
-                                QuickPdf.DrawText(175 + offset, y_axis, "C.F.");
-                                QuickPdf.DrawText(235 + offset, y_axis, "Tessera S.");
-                                QuickPdf.DrawText(320 + offset + 10, y_axis, "Data prenotazione");
+                                QuickPdf.DrawText(175 + offset, y_axis, "Data Nascita");
+                                QuickPdf.DrawText(235 + offset, y_axis, "C.F.");
+                                QuickPdf.DrawText(320 + offset + 10, y_axis, "Data PPIP");
                                 QuickPdf.DrawText(375 + offset + 10, y_axis, "Codice PPIP");
                                 QuickPdf.DrawText(480 + offset + 10, y_axis, "SPI");
                                 QuickPdf.DrawText(510 + offset + 10, y_axis, "Stato");

@@ -255,7 +255,7 @@ namespace MilleFlow.Galvevia
             {
                 if (pazienteTrovato.Domicilio.Comune != null)
                 {
-                    assistito.ComuneNascitaCodiceCatastale = pazienteTrovato.Domicilio.Comune.CodiceCatastale;
+                    assistito.ComuneDomicilioCodiceCatastale = pazienteTrovato.Domicilio.Comune.CodiceCatastale;
                     assistito.ComuneDomicilioCodiceIstat = pazienteTrovato.Domicilio.Comune.CodiceIstat;
                 }
                 assistito.IndirizzoDomicilio = pazienteTrovato.Domicilio.Via + " " + pazienteTrovato.Domicilio.Numero;
@@ -263,9 +263,9 @@ namespace MilleFlow.Galvevia
 
             // The residence is used only when the domicile produced neither code, so a patient
             // with a domicile but no domicile municipality still ends up with some address data.
-            if (string.IsNullOrEmpty(assistito.ComuneNascitaCodiceCatastale) && string.IsNullOrEmpty(assistito.ComuneDomicilioCodiceIstat) && pazienteTrovato.Residenza != null && pazienteTrovato.Residenza.Comune != null)
+            if (string.IsNullOrEmpty(assistito.ComuneDomicilioCodiceCatastale) && string.IsNullOrEmpty(assistito.ComuneDomicilioCodiceIstat) && pazienteTrovato.Residenza != null && pazienteTrovato.Residenza.Comune != null)
             {
-                assistito.ComuneNascitaCodiceCatastale = pazienteTrovato.Residenza.Comune.CodiceCatastale;
+                assistito.ComuneDomicilioCodiceCatastale = pazienteTrovato.Residenza.Comune.CodiceCatastale;
                 assistito.ComuneDomicilioCodiceIstat = pazienteTrovato.Residenza.Comune.CodiceIstat;
                 assistito.IndirizzoDomicilio = pazienteTrovato.Residenza.Via + " " + pazienteTrovato.Residenza.Numero;
             }
@@ -297,7 +297,7 @@ namespace MilleFlow.Galvevia
             List<Visita> visiteDA59 = mill.GetListaPPIPAdiADpAttive(dataInizio, dataFine, userMw, tipologia, provenienza);
 
             TimeSpan Durata = DateTime.Now - a;
-            int Delta = Durata.Seconds;
+            int Delta = (int)Durata.TotalSeconds;
             a = DateTime.Now;
             log.Debug("Fine query: " + Delta.ToString());
             log.Debug("Orario fine: " + a.ToString("dd/MM/yyyy hh:mm:ss"));
@@ -327,7 +327,7 @@ namespace MilleFlow.Galvevia
                 paziente.Visite.Add(visita);
             }
             Durata = DateTime.Now - a;
-            Delta = Durata.Seconds;
+            Delta = (int)Durata.TotalSeconds;
             a = DateTime.Now;
             log.Debug("Fine analisi: " + Delta.ToString());
             log.Debug("Orario fine: " + a.ToString("dd/MM/yyyy hh:mm:ss"));
@@ -399,12 +399,16 @@ namespace MilleFlow.Galvevia
                 catch (Exception e)
                 {
                     log.Error(this, e);
+                    _assistiti = new List<Assistito59Bis>();
+                    this.bindingSource_1.DataSource = _assistiti;
+                    btn_NullificaAccessi.Enabled = btnReport.Enabled = false;
+                    MessageBox.Show(e.Message, "Errore", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
                     // Closes the wait dialog even when the query throws; otherwise ShowDialog in
-                    // GetResults would never return. If the query threw, _assistiti still holds
-                    // the previous results.
+                    // GetResults would never return. If the query threw, its error has been shown
+                    // and the previous results dropped.
                     _dlgAllOEsecuzion.ShouldCloseNow = true;
 
                     if (_assistiti != null && _assistiti.Count == 0)
@@ -445,6 +449,10 @@ namespace MilleFlow.Galvevia
                 catch (Exception e)
                 {
                     log.Error(this, e);
+                    _assistiti = new List<Assistito59Bis>();
+                    this.bindingSource_1.DataSource = _assistiti;
+                    btn_NullificaAccessi.Enabled = btnReport.Enabled = false;
+                    MessageBox.Show(e.Message, "Errore", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
@@ -559,6 +567,7 @@ namespace MilleFlow.Galvevia
             }
             catch (Exception ex)
             {
+                stampaAvvisoErrori = true;
                 log.Error(this, ex);
             }
             finally

@@ -90,7 +90,7 @@ namespace MilleFlow.Galvevia
                 {
                     noTes += "presente in nessun Distretto. ";
                 }
-                if (string.IsNullOrEmpty(utente.CodiceRegionale))
+                if (string.IsNullOrEmpty(utente.CodiceRegione))
                 {
                     noTes += "presente in nessuna Regione. ";
                 }

@@ -23,7 +23,7 @@ namespace MilleFlow.Galvevia {
         /// </summary>
         public void Make_reportPPIP(List<Assistito59Bis> assistiti, string title, string startupPath, DateTime dpDataDa, DateTime dpDataA) {
             // Two reports made within the same second get the same name.
-            string fileName = Path.Combine(startupPath, "Reports\\" + DateTime.Now.ToString("yyyyMMdd_hhmmss") + ".pdf");
+            string fileName = Path.Combine(startupPath, "Reports\\" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".pdf");
             DebenuPDFLibraryDLL1014.PDFLibrary p = new DebenuPDFLibraryDLL1014.PDFLibrary(Path.Combine(startupPath, "libs\\DebenuPDFLibraryDLL1014.dll"));
             // Each call loads and unlocks the library again. If either step fails, the method logs
             // it and returns without writing any file.
@@ -205,7 +205,7 @@ namespace MilleFlow.Galvevia {
         /// in place of Ppip and Stato.
         /// </summary>
         public void Make_report_Accessi_Dom(List<Assistito59Bis> assistiti, string title, string startupPath, DateTime dpDataDa, DateTime dpDataA) {
-            string fileName = Path.Combine(startupPath, "Reports\\" + DateTime.Now.ToString("yyyyMMdd_hhmmss") + ".pdf");
+            string fileName = Path.Combine(startupPath, "Reports\\" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".pdf");
             DebenuPDFLibraryDLL1014.PDFLibrary p = new DebenuPDFLibraryDLL1014.PDFLibrary(Path.Combine(startupPath, "libs\\DebenuPDFLibraryDLL1014.dll"));
             if (p.LibraryLoaded()) {
                 p.UnlockKey("YOUR-PDF-LIBRARY-LICENSE-KEY");
@@ -313,6 +313,7 @@ namespace MilleFlow.Galvevia {
                                 p.DrawText(480 + div + 10, Y, "Nota");                               
                                 Y = Y + 15;
                                 p.SetTextSize(7);                            
+                                bP = true;
                             }
                         }
                     }

@@ -106,15 +106,15 @@ namespace MilleFlow.Tornerix
                     y += 8;
 
                     int inc = 10;
-                    p.DrawText(15 + inc, y, "ID");
-                    p.DrawText(95 + inc, y, "COGNOME");
-                    p.DrawText(175 + inc, y, "NOME");
+                    p.DrawText(15 + inc, y, "COGNOME");
+                    p.DrawText(95 + inc, y, "NOME");
+                    p.DrawText(175 + inc, y, "DATA NASCITA");
                     p.DrawText(235 + inc, y, "CODICE FISCALE");
 
-                    p.DrawText(320 + inc + 10, y, "ID");
-                    p.DrawText(375 + inc + 10, y, "DATA");
-                    p.DrawText(480 + inc + 10, y, "PRESTAZIONE");
-                    p.DrawText(510 + inc + 10, y, "CODICE");
+                    p.DrawText(320 + inc + 10, y, "DATA");
+                    p.DrawText(375 + inc + 10, y, "PRESTAZIONE");
+                    p.DrawText(480 + inc + 10, y, "CODICE");
+                    p.DrawText(510 + inc + 10, y, "STATO");
 
                     y += 24 / 1.6;
                     p.SetTextSize(7);
@@ -136,12 +136,12 @@ namespace MilleFlow.Tornerix
 
                         p.DrawText(235 + inc, y, ass.CodiceFiscale);
                         int j = 0;
-                        // A patient with no entries still takes one 10-unit row. When Ppips is
-                        // null, the foreach below throws a NullReferenceException, and the outer
-                        // catch only logs its message.
+                        // A patient with no entries still takes one 10-unit row; a null list skips
+                        // the services.
                         if (ass.Ppips == null)
                         {
                             y += 10;
+                            continue;
                         }
                         else if (ass.Ppips.Count == 0)
                         {
@@ -211,15 +211,15 @@ namespace MilleFlow.Tornerix
                                 p.DrawBox(x, y, pageWidth - (x * 2), 24 / 1.6, 0);
                                 y += 8;
 
-                                p.DrawText(15 + inc, y, "ID");
-                                p.DrawText(95 + inc, y, "COGNOME");
-                                p.DrawText(175 + inc, y, "NOME");
+                                p.DrawText(15 + inc, y, "COGNOME");
+                                p.DrawText(95 + inc, y, "NOME");
+                                p.DrawText(175 + inc, y, "DATA NASCITA");
                                 p.DrawText(235 + inc, y, "CODICE FISCALE");
 
-                                p.DrawText(320 + inc + 10, y, "ID");
-                                p.DrawText(375 + inc + 10, y, "DATA");
-                                p.DrawText(480 + inc + 10, y, "PRESTAZIONE");
-                                p.DrawText(510 + inc + 10, y, "CODICE");
+                                p.DrawText(320 + inc + 10, y, "DATA");
+                                p.DrawText(375 + inc + 10, y, "PRESTAZIONE");
+                                p.DrawText(480 + inc + 10, y, "CODICE");
+                                p.DrawText(510 + inc + 10, y, "STATO");
 
                                 y += 24 / 1.6;
                                 p.SetTextSize(7);
@@ -312,13 +312,13 @@ namespace MilleFlow.Tornerix
                     y += 8;
 
                     int inc = 10;
-                    p.DrawText(15 + inc, y, "ID");
-                    p.DrawText(95 + inc, y, "Cognome");
-                    p.DrawText(175 + inc, y, "Nome");
+                    p.DrawText(15 + inc, y, "Cognome");
+                    p.DrawText(95 + inc, y, "Nome");
+                    p.DrawText(175 + inc, y, "Data Nascita");
                     p.DrawText(235 + inc, y, "aCodice Fiscale");
 
-                    p.DrawText(320 + inc + 10, y, "ID");
-                    p.DrawText(375 + inc + 10, y, "Data");
+                    p.DrawText(320 + inc + 10, y, "Data");
+                    p.DrawText(375 + inc + 10, y, "Prestazione");
                     p.DrawText(480 + inc + 10, y, "Note");
 
                     y += 24 / 1.6;
@@ -338,11 +338,11 @@ namespace MilleFlow.Tornerix
 
                         p.DrawText(235 + inc, y, ass.CodiceFiscale);
                         int j = 0;
-                        // When Visite is null, the foreach below throws, and the outer catch logs
-                        // the message with no PDF saved.
+                        // A null Visite list takes one row and skips the visits.
                         if (ass.Visite == null)
                         {
                             y += 10;
+                            continue;
                         }
                         else if (ass.Visite.Count == 0)
                         {
@@ -391,17 +391,18 @@ namespace MilleFlow.Tornerix
                                 p.DrawBox(x, y, pageWidth - (x * 2), 24 / 1.6, 0);
                                 y += 8;
 
-                                p.DrawText(15 + inc, y, "ID");
-                                p.DrawText(95 + inc, y, "COGNOME");
-                                p.DrawText(175 + inc, y, "NOME");
+                                p.DrawText(15 + inc, y, "COGNOME");
+                                p.DrawText(95 + inc, y, "NOME");
+                                p.DrawText(175 + inc, y, "DATA NASCITA");
                                 p.DrawText(235 + inc, y, "CODICE FISCALE");
 
-                                p.DrawText(320 + inc + 10, y, "ID");
-                                p.DrawText(375 + inc + 10, y, "DATA");
+                                p.DrawText(320 + inc + 10, y, "DATA");
+                                p.DrawText(375 + inc + 10, y, "PRESTAZIONE");
                                 p.DrawText(480 + inc + 10, y, "NOTA");
 
                                 y += 24 / 1.6;
                                 p.SetTextSize(7);
+                                almenoUnaVisita = true;
                             }
                         }
                     }

@@ -46,13 +46,13 @@ namespace MilleFlow.Tornerix
 
         /// <summary>
         /// Returns null when the settings are complete; otherwise it returns an Italian message
-        /// listing what is missing. The outer test checks only CodiceAsl and CodiceRegione, so a
-        /// missing CodiceRegionale is reported only when one of those also fails.
+        /// listing what is missing: CodiceAsl, CodiceRegione and CodiceRegionale.
         /// </summary>
         public string CheckPrerequisiti(IUser medicoCorrente)
         {
             string ret = null;
             if (string.IsNullOrEmpty(medicoCorrente.CodiceAsl) || string.IsNullOrEmpty(medicoCorrente.CodiceRegione) ||
+                string.IsNullOrEmpty(medicoCorrente.CodiceRegionale) ||
                 medicoCorrente.CodiceRegione.Length != 3 || medicoCorrente.CodiceAsl.Length != 3)
             {
                 ret = "Mancano le impostazioni di questa anagrafica: ";

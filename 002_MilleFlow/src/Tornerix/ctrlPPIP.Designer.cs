@@ -241,14 +241,14 @@ namespace MilleFlow.Tornerix
 				{
 					if (pazientePerFlussi.Domicilio.Comune != null)
 					{
-						paziente.ComuneNascitaCodiceCatastale = pazientePerFlussi.Domicilio.Comune.CodiceCatastale;
+						paziente.ComuneDomicilioCodiceCatastale = pazientePerFlussi.Domicilio.Comune.CodiceCatastale;
 						paziente.ComuneDomicilioCodiceIstat = pazientePerFlussi.Domicilio.Comune.CodiceIstat;
 					}
 					paziente.IndirizzoDomicilio = string.Concat(pazientePerFlussi.Domicilio.Via, " ", pazientePerFlussi.Domicilio.Numero);
 				}
 				if (string.IsNullOrEmpty(paziente.ComuneDomicilioCodiceIstat) && pazientePerFlussi.Residenza != null && pazientePerFlussi.Residenza.Comune != null)
 				{
-					paziente.ComuneNascitaCodiceCatastale = pazientePerFlussi.Residenza.Comune.CodiceCatastale;
+					paziente.ComuneDomicilioCodiceCatastale = pazientePerFlussi.Residenza.Comune.CodiceCatastale;
 					paziente.ComuneDomicilioCodiceIstat = pazientePerFlussi.Residenza.Comune.CodiceIstat;
 					paziente.IndirizzoDomicilio = string.Concat(pazientePerFlussi.Residenza.Via, " ", pazientePerFlussi.Residenza.Numero);
 				}
@@ -305,7 +305,7 @@ namespace MilleFlow.Tornerix
 				this.log.Debug(string.Concat("Numero di PPIP trovati : ", pPIPs.Count, ""));
 			}
 			TimeSpan durata = DateTime.Now - now;
-			int second = durata.Seconds;
+			int second = (int)durata.TotalSeconds;
 			now = DateTime.Now;
 			if (this.log.IsDebugEnabled)
 			{
@@ -331,7 +331,7 @@ namespace MilleFlow.Tornerix
 				assistito59Bi.Ppips.Add(pPIP2);
 			}
 			durata = DateTime.Now - now;
-			second = durata.Seconds;
+			second = (int)durata.TotalSeconds;
 			now = DateTime.Now;
 			if (this.log.IsDebugEnabled)
 			{
@@ -385,6 +385,10 @@ namespace MilleFlow.Tornerix
 			{
 				Exception exception = exception1;
 				this.log.Error(this, exception);
+				this.assistiti = new List<Assistito59Bis>();
+				this.bsAssistiti.DataSource = this.assistiti;
+				this.cmdExportPPIP.Enabled = this.cmdStampaPPIP.Enabled = false;
+				MessageBox.Show(exception.Message, "PPI", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			finally
 			{
@@ -509,6 +513,7 @@ namespace MilleFlow.Tornerix
 			}
 			catch (Exception ex)
 			{
+				errori = true;
 				this.log.Error(this, ex);
 			}
 			finally

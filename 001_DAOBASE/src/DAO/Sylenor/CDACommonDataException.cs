@@ -22,13 +22,10 @@ namespace DAO.Sylenor
         {
         }
 
-        /// <summary>
-        /// This constructor does not pass info and context to the base, so the message is not
-        /// restored on deserialization.
-        /// </summary>
         protected CDACommonDataException(
           System.Runtime.Serialization.SerializationInfo info,
           System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
         {
         }
     }

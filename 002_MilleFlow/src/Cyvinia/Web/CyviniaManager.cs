@@ -98,7 +98,7 @@ namespace MilleFlow.Cyvinia.Web {
       if (string.IsNullOrEmpty(user))
         user = ((IPdsUser)medico).CodiceRegionale;
 
-      frmCredenzialiCyvinia credWin = new frmCredenzialiCyvinia(user, credenziali.Value);
+      using (frmCredenzialiCyvinia credWin = new frmCredenzialiCyvinia(user, credenziali.Value))
       if (credWin.ShowDialog() == DialogResult.OK) {
         username = credWin.Username;
         pwd = credWin.Pwd;

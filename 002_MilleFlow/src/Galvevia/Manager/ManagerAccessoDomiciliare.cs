@@ -21,7 +21,7 @@ namespace MilleFlow.Galvevia.Manager
 		{
 			if (File.Exists(tracciato_complete_path))
 			{
-				String newpath = Path.Combine(Path.GetDirectoryName(tracciato_complete_path),"BK_" + DateTime.Now.ToString("dd-MM-yyyy-hh-mm-ss-") + "BK_" + Path.GetFileName(tracciato_complete_path));
+				String newpath = Path.Combine(Path.GetDirectoryName(tracciato_complete_path),"BK_" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss-fff-") + "BK_" + Path.GetFileName(tracciato_complete_path));
 				File.Move(tracciato_complete_path,newpath);
 			}
 			Boolean primaVolta = true;

@@ -22,9 +22,9 @@ namespace MilleFlow.Galvevia.Manager
 			if (File.Exists(tracciato_complete_path))
 			{
 				// The backup goes in the same directory as "BK_" + timestamp
-				// (dd-MM-yyyy-hh-mm-ss-) + "BK_" + original name. If that name already exists,
+				// (dd-MM-yyyy-HH-mm-ss-fff-) + "BK_" + original name. If that name already exists,
 				// File.Move throws and no file is written.
-				String newpath = Path.Combine(Path.GetDirectoryName(tracciato_complete_path),"BK_" + DateTime.Now.ToString("dd-MM-yyyy-hh-mm-ss-") + "BK_" + Path.GetFileName(tracciato_complete_path));
+				String newpath = Path.Combine(Path.GetDirectoryName(tracciato_complete_path),"BK_" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss-fff-") + "BK_" + Path.GetFileName(tracciato_complete_path));
 				File.Move(tracciato_complete_path,newpath);
 			}
 			using(StreamWriter sw = new StreamWriter(tracciato_complete_path,false))
@@ -60,7 +60,7 @@ namespace MilleFlow.Galvevia.Manager
 		{
 			if (File.Exists(tracciato_complete_path))
 			{
-				String newpath = Path.Combine(Path.GetDirectoryName(tracciato_complete_path),"BK_" + DateTime.Now.ToString("dd-MM-yyyy-hh-mm-ss-") + "BK_" + Path.GetFileName(tracciato_complete_path));
+				String newpath = Path.Combine(Path.GetDirectoryName(tracciato_complete_path),"BK_" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss-fff-") + "BK_" + Path.GetFileName(tracciato_complete_path));
 				File.Move(tracciato_complete_path,newpath);
 			}
 			using(StreamWriter sw = new StreamWriter(tracciato_complete_path,false))

@@ -64,9 +64,8 @@ namespace MilleFlow.Galvevia.StruttureDati
 
 			riga += this.GetString(this.CodiceRegionaleMedico, CodiceRegionaleLength);
 			riga += this.GetString(this.CodiceFiscalePaziente, CodiceFiscalePazienteLength);
-			// The "/" in this format is the culture's date separator, so the output depends on the
-			// current culture.
-			riga += this.DataPrescrizione.ToString("dd/MM/yyyy");
+			// The invariant culture keeps the "/" separator whatever the machine's culture.
+			riga += this.DataPrescrizione.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 			riga += this.GetString(this.CodiceMinsan, MinsanLength);
 			riga += this.GetString(this.Icd9Problema, Icd9Length);
 			// The flag is written as a single "1" or "0" character.

@@ -13,7 +13,7 @@ namespace MilleFlow.Tornerix.Manager
         }
 
         /// <summary>
-        /// Keeps any existing file by renaming it with a "PA" prefix and a timestamp to the second,
+        /// Keeps any existing file by renaming it with a "PA" prefix and a timestamp to the millisecond,
         /// then writes records separated by newlines, with no trailing newline. Always returns
         /// true; IO errors are thrown to the caller.
         /// </summary>
@@ -22,9 +22,7 @@ namespace MilleFlow.Tornerix.Manager
             //rinomino eventuale file di prestazioni aggiuntive
             if (System.IO.File.Exists(tracciato_complete_path))
             {
-                // Two runs within the same second give the same name, and File.Move then throws
-                // because the target exists.
-                String nuovoNomeFile = Path.Combine(Path.GetDirectoryName(tracciato_complete_path), "PA"+ DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss")+ "_" + Path.GetFileName(tracciato_complete_path));
+                String nuovoNomeFile = Path.Combine(Path.GetDirectoryName(tracciato_complete_path), "PA"+ DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-fff")+ "_" + Path.GetFileName(tracciato_complete_path));
                 File.Move(tracciato_complete_path, nuovoNomeFile);
             }
 
@@ -67,7 +65,7 @@ namespace MilleFlow.Tornerix.Manager
             //rinomino eventuale file di report impegnative
             if (System.IO.File.Exists(tracciato_complete_path))
             {
-                String nuovoNomeFile = Path.Combine(Path.GetDirectoryName(tracciato_complete_path), "RIMP"+ DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + "_" + Path.GetFileName(tracciato_complete_path));
+                String nuovoNomeFile = Path.Combine(Path.GetDirectoryName(tracciato_complete_path), "RIMP"+ DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-fff") + "_" + Path.GetFileName(tracciato_complete_path));
                 File.Move(tracciato_complete_path, nuovoNomeFile);
             }
 
