@@ -52,6 +52,20 @@ namespace MilleFlow.Tests
             }
         }
 
+        /// <summary>Runs the action with the table renamed away, so that the program's queries on it fail.</summary>
+        public static void SenzaTabella(string tabella, Action azione)
+        {
+            Esegui("ALTER TABLE " + tabella + " RENAME TO " + tabella + "_assente");
+            try
+            {
+                azione();
+            }
+            finally
+            {
+                Esegui("ALTER TABLE " + tabella + "_assente RENAME TO " + tabella);
+            }
+        }
+
         public static List<object[]> Righe(string sql, params object[] args)
         {
             var righe = new List<object[]>();

@@ -47,15 +47,7 @@ namespace MilleFlow.Tests
                 // A query that fails is shown, and the previous results are not left as current.
                 Banco.Campo<ComboBox>(schermo, "cbo_source").SelectedIndex = 0;
                 Banco.Clicca(schermo, "btn_estrai");
-                Banco.Esegui("ALTER TABLE ppip RENAME TO ppip_assente");
-                try
-                {
-                    Banco.Clicca(schermo, "btn_estrai");
-                }
-                finally
-                {
-                    Banco.Esegui("ALTER TABLE ppip_assente RENAME TO ppip");
-                }
+                Banco.SenzaTabella("ppip", () => Banco.Clicca(schermo, "btn_estrai"));
                 Assert.Contains(programma.Dialoghi.Messaggi, m => m.Contains("ppip"));
                 Assert.Empty(Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti"));
             }

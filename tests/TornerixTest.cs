@@ -58,15 +58,7 @@ namespace MilleFlow.Tests
                 Assert.Contains(programma.Dialoghi.Messaggi, m => m.EndsWith("\nSi sono verificati errori durante l'esportazione"));
                 Banco.Esegui("UPDATE ppip SET attivo = true");
                 Banco.Clicca(schermo, "cmdVisualizzaPPIP");
-                Banco.Esegui("ALTER TABLE ppip RENAME TO ppip_assente");
-                try
-                {
-                    Banco.Clicca(schermo, "cmdVisualizzaPPIP");
-                }
-                finally
-                {
-                    Banco.Esegui("ALTER TABLE ppip_assente RENAME TO ppip");
-                }
+                Banco.SenzaTabella("ppip", () => Banco.Clicca(schermo, "cmdVisualizzaPPIP"));
                 Assert.Contains(programma.Dialoghi.Messaggi, m => m.Contains("ppip"));
                 Assert.Empty(pazienti.Rows);
             }
