@@ -9,7 +9,7 @@ set -e
 cd "$(dirname "$0")/.."
 regione=${1:?regione: CAM, PIE o TOS}
 shift
-[ -f 002_MilleFlow/bin/Debug/net48/MilleFlow.exe ] || dotnet build MilleFlow.sln
+[ -f MilleFlow/bin/Debug/net48/MilleFlow.exe ] || dotnet build MilleFlow.sln
 bash stubs/db/prepara.sh
 echo "UPDATE pratica SET codice_regione = :'regione'" | PGPASSWORD=milleflow psql -q -h localhost -U milleflow -d milleps -v regione="$regione"
 python3 stubs/cyvinia/servizio.py 8765 &
@@ -18,6 +18,6 @@ trap 'kill $servizio' EXIT
 # Mono hands the program's full path to it as its first argument, and a path that begins with /t,
 # /u, /p, /a or /m reads as an option: the program runs from a copy in /var/tmp/milleflow.
 rm -rf /var/tmp/milleflow
-cp -r 002_MilleFlow/bin/Debug/net48 /var/tmp/milleflow
+cp -r MilleFlow/bin/Debug/net48 /var/tmp/milleflow
 cd /var/tmp/milleflow
 MONO_IOMAP=all mono MilleFlow.exe "$@"
