@@ -133,25 +133,25 @@ namespace MilleFlow.Tornerix
 
 		private void ctrlPPIP_Load(object sender, EventArgs e)
 		{
-			DateTime today = DateTime.Today;
-			DateTime dateTime = today.AddDays((double)(-DateTime.Today.Day));
-			today = dateTime.AddDays(1);
-			DateTime value = today.AddMonths(-1);
-			today = value.AddMonths(1);
-			DateTime dateTime1 = today.AddDays(-1);
+			DateTime tempo = DateTime.Today;
+			tempo = tempo.AddDays(-DateTime.Today.Day);
+			tempo = tempo.AddDays(1);
+			DateTime dal = tempo.AddMonths(-1);
+			tempo = dal.AddMonths(1);
+			DateTime fino = tempo.AddDays(-1);
 			TipoRendicontazione tipoRendicontazione = this.GetTipoRendicontazione();
 			if (tipoRendicontazione == TipoRendicontazione.Settimanale)
 			{
-				value = value.GetFirstDayOfWeek();
-				dateTime1 = value.GetLastDayOfWeek();
+				dal = dal.GetFirstDayOfWeek();
+				fino = dal.GetLastDayOfWeek();
 			}
 			if (tipoRendicontazione == TipoRendicontazione.Mensile)
 			{
-				value = value.GetFirstDayOfMonth();
-				dateTime1 = value.GetLastDayOfMonth();
+				dal = dal.GetFirstDayOfMonth();
+				fino = dal.GetLastDayOfMonth();
 			}
-			this.dtpDal.Value = value;
-			this.dtpFino.Value = dateTime1;
+			this.dtpDal.Value = dal;
+			this.dtpFino.Value = fino;
 			this.cmdExportPPIP.Enabled = false;
 			this.CaricaTipi();
 		}
@@ -218,15 +218,15 @@ namespace MilleFlow.Tornerix
 
 		private Assistito59Bis GetAssistito(string idPaziente)
 		{
-			Assistito59Bis assistito59Bi;
+			Assistito59Bis assistito;
 			Paziente pazientePerFlussi = this.millewin.GetPazientePerFlussi(idPaziente);
 			if (!pazientePerFlussi.IsSSN)
 			{
-				assistito59Bi = null;
+				assistito = null;
 			}
 			else
 			{
-				Assistito59Bis paziente = new Assistito59Bis()
+				assistito = new Assistito59Bis()
 				{
 					Id = pazientePerFlussi.Id,
 					Cognome = pazientePerFlussi.Cognome,
@@ -241,33 +241,32 @@ namespace MilleFlow.Tornerix
 				{
 					if (pazientePerFlussi.Domicilio.Comune != null)
 					{
-						paziente.ComuneDomicilioCodiceCatastale = pazientePerFlussi.Domicilio.Comune.CodiceCatastale;
-						paziente.ComuneDomicilioCodiceIstat = pazientePerFlussi.Domicilio.Comune.CodiceIstat;
+						assistito.ComuneDomicilioCodiceCatastale = pazientePerFlussi.Domicilio.Comune.CodiceCatastale;
+						assistito.ComuneDomicilioCodiceIstat = pazientePerFlussi.Domicilio.Comune.CodiceIstat;
 					}
-					paziente.IndirizzoDomicilio = string.Concat(pazientePerFlussi.Domicilio.Via, " ", pazientePerFlussi.Domicilio.Numero);
+					assistito.IndirizzoDomicilio = string.Concat(pazientePerFlussi.Domicilio.Via, " ", pazientePerFlussi.Domicilio.Numero);
 				}
-				if (string.IsNullOrEmpty(paziente.ComuneDomicilioCodiceIstat) && pazientePerFlussi.Residenza != null && pazientePerFlussi.Residenza.Comune != null)
+				if (string.IsNullOrEmpty(assistito.ComuneDomicilioCodiceIstat) && pazientePerFlussi.Residenza != null && pazientePerFlussi.Residenza.Comune != null)
 				{
-					paziente.ComuneDomicilioCodiceCatastale = pazientePerFlussi.Residenza.Comune.CodiceCatastale;
-					paziente.ComuneDomicilioCodiceIstat = pazientePerFlussi.Residenza.Comune.CodiceIstat;
-					paziente.IndirizzoDomicilio = string.Concat(pazientePerFlussi.Residenza.Via, " ", pazientePerFlussi.Residenza.Numero);
+					assistito.ComuneDomicilioCodiceCatastale = pazientePerFlussi.Residenza.Comune.CodiceCatastale;
+					assistito.ComuneDomicilioCodiceIstat = pazientePerFlussi.Residenza.Comune.CodiceIstat;
+					assistito.IndirizzoDomicilio = string.Concat(pazientePerFlussi.Residenza.Via, " ", pazientePerFlussi.Residenza.Numero);
 				}
-				paziente.Sesso = pazientePerFlussi.Sesso;
-				paziente.LivelloPrivacy = pazientePerFlussi.LivelloPrivacy;
-				paziente.IdentificativoEsterno = pazientePerFlussi.IdentificativoEsterno;
-				paziente.ErrorMessage = pazientePerFlussi.ErrorMessage;
-				assistito59Bi = paziente;
+				assistito.Sesso = pazientePerFlussi.Sesso;
+				assistito.LivelloPrivacy = pazientePerFlussi.LivelloPrivacy;
+				assistito.IdentificativoEsterno = pazientePerFlussi.IdentificativoEsterno;
+				assistito.ErrorMessage = pazientePerFlussi.ErrorMessage;
 			}
-			return assistito59Bi;
+			return assistito;
 		}
 
 		private Assistito59Bis TrovaAssistito(string idPaziente, List<Assistito59Bis> elenco)
 		{
-			foreach (Assistito59Bis assistito59Bi in elenco)
+			foreach (Assistito59Bis assistito in elenco)
 			{
-				if (assistito59Bi.Id.Equals(idPaziente))
+				if (assistito.Id.Equals(idPaziente))
 				{
-					return assistito59Bi;
+					return assistito;
 				}
 			}
 			return null;
@@ -275,34 +274,33 @@ namespace MilleFlow.Tornerix
 
 		private List<Assistito59Bis> GetAssistiti(DateTime dal, DateTime al, IdMwUser idMw, int tipo)
 		{
-			List<Assistito59Bis> assistito59Bis = new List<Assistito59Bis>();
+			List<Assistito59Bis> elenco = new List<Assistito59Bis>();
 			DateTime now = DateTime.Now;
 			if (this.log.IsDebugEnabled)
 			{
 				this.log.Debug("PS::REFRESH::START");
 				this.log.Debug(string.Concat("PS::REFRESH::START:", now.ToString("yyyy/MM/dd H:mm:ss")));
 			}
-			List<PPIP> listaPPIP = this.millewin.GetListaPPIP(dal, al, idMw, tipo, false);
-			List<PPIP> pPIPs = new List<PPIP>();
-			foreach (PPIP pPIP in listaPPIP)
+			List<PPIP> ppips = new List<PPIP>();
+			foreach (PPIP ppip in this.millewin.GetListaPPIP(dal, al, idMw, tipo, false))
 			{
-				if (string.IsNullOrEmpty(this.GetCodicePpip(pPIP.Codice)))
+				if (string.IsNullOrEmpty(this.GetCodicePpip(ppip.Codice)))
 				{
 					continue;
 				}
-				pPIPs.Add(pPIP);
+				ppips.Add(ppip);
 			}
-			foreach (PPIP pPIP1 in this.millewin.GetListaPPIP(dal, al, idMw, tipo, true))
+			foreach (PPIP ppip in this.millewin.GetListaPPIP(dal, al, idMw, tipo, true))
 			{
-				if (string.IsNullOrEmpty(this.GetCodicePpip(pPIP1.Codice)))
+				if (string.IsNullOrEmpty(this.GetCodicePpip(ppip.Codice)))
 				{
 					continue;
 				}
-				pPIPs.Add(pPIP1);
+				ppips.Add(ppip);
 			}
-			if (this.log.IsDebugEnabled && pPIPs != null)
+			if (this.log.IsDebugEnabled && ppips != null)
 			{
-				this.log.Debug(string.Concat("Numero di PPIP trovati : ", pPIPs.Count, ""));
+				this.log.Debug(string.Concat("Numero di PPIP trovati : ", ppips.Count, ""));
 			}
 			TimeSpan durata = DateTime.Now - now;
 			int second = (int)durata.TotalSeconds;
@@ -315,20 +313,20 @@ namespace MilleFlow.Tornerix
 				now = DateTime.Now;
 				this.log.Debug(string.Concat("PS::REFRESH::INIZIO:", now.ToString("yyyy/MM/dd H:mm:ss")));
 			}
-			foreach (PPIP pPIP2 in pPIPs)
+			foreach (PPIP ppip in ppips)
 			{
-				Assistito59Bis assistito59Bi = this.TrovaAssistito(pPIP2.IdPaziente.IdStr, assistito59Bis);
-				if (assistito59Bi == null)
+				Assistito59Bis assistito = this.TrovaAssistito(ppip.IdPaziente.IdStr, elenco);
+				if (assistito == null)
 				{
-					assistito59Bi = this.GetAssistito(pPIP2.IdPaziente.IdStr);
-					if (assistito59Bi == null)
+					assistito = this.GetAssistito(ppip.IdPaziente.IdStr);
+					if (assistito == null)
 					{
 						continue;
 					}
-					assistito59Bis.Add(assistito59Bi);
-					this.log.Debug(string.Concat("ELAB IdPaziente null censito = ", pPIP2.IdPaziente, " "));
+					elenco.Add(assistito);
+					this.log.Debug(string.Concat("ELAB IdPaziente null censito = ", ppip.IdPaziente, " "));
 				}
-				assistito59Bi.Ppips.Add(pPIP2);
+				assistito.Ppips.Add(ppip);
 			}
 			durata = DateTime.Now - now;
 			second = (int)durata.TotalSeconds;
@@ -339,7 +337,7 @@ namespace MilleFlow.Tornerix
 				this.log.Debug(string.Concat("PS::START: ELABORAZIONE DATI::", now.ToString("yyyy/MM/dd H:mm:ss")));
 				this.log.Debug("PS::REFRESH::END");
 			}
-			return assistito59Bis;
+			return elenco;
 		}
 
 		private void RefreshDati()
@@ -356,12 +354,12 @@ namespace MilleFlow.Tornerix
 				if (this.assistiti.Count > 0)
 				{
 					this.assistiti.Sort((Assistito59Bis p1, Assistito59Bis p2) => {
-						int num = p1.Cognome.CompareTo(p2.Cognome);
-						if (num == 0)
+						int confronto = p1.Cognome.CompareTo(p2.Cognome);
+						if (confronto == 0)
 						{
-							num = p1.Nome.CompareTo(p2.Nome);
+							confronto = p1.Nome.CompareTo(p2.Nome);
 						}
-						return num;
+						return confronto;
 					});
 				}
 				this.bsAssistiti.DataSource = this.assistiti;
@@ -381,9 +379,8 @@ namespace MilleFlow.Tornerix
 				this.cmdStampaPPIP.Enabled = this.assistiti.Count > 0;
 				this.pleaseWaitDlg.ShouldCloseNow = true;
 			}
-			catch (Exception exception1)
+			catch (Exception exception)
 			{
-				Exception exception = exception1;
 				this.log.Error(this, exception);
 				this.assistiti = new List<Assistito59Bis>();
 				this.bsAssistiti.DataSource = this.assistiti;
@@ -419,17 +416,16 @@ namespace MilleFlow.Tornerix
 
 		private string GetCodicePpip(string codice)
 		{
-			string str = null;
+			string codicePpip = null;
 			try
 			{
-				str = this.transcoder.GetCodicePPIP(codice, this.medico.CodiceAsl, this.medico.Contratto).Code;
+				codicePpip = this.transcoder.GetCodicePPIP(codice, this.medico.CodiceAsl, this.medico.Contratto).Code;
 			}
-			catch (Exception exception1)
+			catch (Exception exception)
 			{
-				Exception exception = exception1;
 				this.log.Error(exception.Message, exception.InnerException);
 			}
-			return str;
+			return codicePpip;
 		}
 
 		private void EsportaXml(string path)
@@ -552,32 +548,32 @@ namespace MilleFlow.Tornerix
 
 		private void cmdStampaPPIP_Click(object sender, EventArgs e)
 		{
-			string item = string.Empty;
-			string str = this.cboTipo.Text;
-			if (str != "PPI")
+			string titolo = string.Empty;
+			string tipo = this.cboTipo.Text;
+			if (tipo != "PPI")
 			{
-				if (str == "PIP")
+				if (tipo == "PIP")
 				{
-					item = "PIP";
+					titolo = "PIP";
 				}
-				else if (str != "PPIP da USL/Farmacia")
+				else if (tipo != "PPIP da USL/Farmacia")
 				{
-					if (str == "PPIP")
+					if (tipo == "PPIP")
 					{
-						item = "PPIP";
+						titolo = "PPIP";
 					}
 				}
 				else
 				{
-					item = "PPIP da USL/Farmacia";
+					titolo = "PPIP da USL/Farmacia";
 				}
 			}
 			else
 			{
-				item = "PPI";
+				titolo = "PPI";
 			}
-			PdfReportPrinter ppIP = new PdfReportPrinter(this.medico, this.transcoder);
-			ppIP.Make_reportPPIP(this.assistiti, item, Application.StartupPath, this.dtpDal.Value, this.dtpFino.Value);
+			PdfReportPrinter report = new PdfReportPrinter(this.medico, this.transcoder);
+			report.Make_reportPPIP(this.assistiti, titolo, Application.StartupPath, this.dtpDal.Value, this.dtpFino.Value);
 		}
 
 		private void dtpDal_ValueChanged(object sender, EventArgs e)
@@ -638,8 +634,8 @@ namespace MilleFlow.Tornerix
 			{
 				string nota = DateTime.Now.ToString("yyyyMMddHHmmss") + " - Prescrizione regolare";
 				Assistito59Bis current = this.bsAssistiti.Current as Assistito59Bis;
-				Visita visitum = this.dtgPpip.CurrentRow.DataBoundItem as Visita;
-				this.millewin.DisattivaPPIP(current.Id, visitum.IdPrestazioneOvisita, nota);
+				Visita visita = this.dtgPpip.CurrentRow.DataBoundItem as Visita;
+				this.millewin.DisattivaPPIP(current.Id, visita.IdPrestazioneOvisita, nota);
 				this.Visualizza();
 			}
 			catch (Exception ex)
