@@ -117,10 +117,10 @@ namespace MilleFlow.Tests
             {
                 FormEstr59Bis schermo = programma.Apri<FormEstr59Bis>("Parametri PPIP");
                 Banco.Clicca(schermo, "btn_estrai");
-                Banco.Campo<BindingSource>(schermo, "bindingSource_1").Position = 1;
-                DataGridView visite = Banco.Campo<DataGridView>(schermo, "dgvAssistiti");
+                Banco.Campo<BindingSource>(schermo, "bsAssistiti").Position = 1;
+                DataGridView visite = Banco.Campo<DataGridView>(schermo, "dgvVisite");
                 visite.CurrentCell = visite.Rows[1].Cells[0];
-                Banco.Clicca(schermo, "chiamataMensileToolStripMenuItem1");
+                Banco.Clicca(schermo, "mnuDisattivaVisita");
                 Assert.Equal(new[] { "P_C1", "P_C2", "P_C3", "P_C4", "V_C1", "V_C3", "V_C4", "V_C5", "V_C6", "V_C7" }, Banco.Attive("MED_CAM_1"));
                 Assert.Equal(new[] { "V_C1" }, Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti")[1].Visite.Select(v => v.IdPrestazioneOvisita));
             }

@@ -25,7 +25,7 @@ namespace MilleFlow.Galvevia
         private bool _log;
         private string _logDir;
 
-        private PleaseWaitDlg _dlgAllOEsecuzion = null;
+        private PleaseWaitDlg _pleaseWaitDlg = null;
 
         private ManagerAccessoDomiciliare _managerAccessoDomiciliare;
 
@@ -152,7 +152,7 @@ namespace MilleFlow.Galvevia
             cbo_source.SelectedIndex = 0;            
         }
 
-        private void cbo_select_source_SelectedIndexChanged(object sender, EventArgs e)
+        private void btn_estrai_Click(object sender, EventArgs e)
         {
             SelectSource();
         }
@@ -175,13 +175,13 @@ namespace MilleFlow.Galvevia
         {
             // The worker thread starts before the dialog exists, but it immediately marshals its
             // work back to the UI thread through Invoke. That work can only run once ShowDialog
-            // below starts pumping messages, so by then _dlgAllOEsecuzion is already assigned.
+            // below starts pumping messages, so by then _pleaseWaitDlg is already assigned.
             Thread th = new Thread(OpenProgress);
             th.IsBackground = true;
             th.Start();
 
-            _dlgAllOEsecuzion = new PleaseWaitDlg();
-            _dlgAllOEsecuzion.ShowDialog();
+            _pleaseWaitDlg = new PleaseWaitDlg();
+            _pleaseWaitDlg.ShowDialog();
         }
         /// <summary>
         /// Clears both grids, then loads the patients on a background thread while a modal wait
@@ -190,10 +190,10 @@ namespace MilleFlow.Galvevia
         /// </summary>
         private void GetResults(int index)
         {
-            dgvAssistiti.DataSource = null;
-            bindingSource_2.DataSource = null;
+            dgvVisite.DataSource = null;
+            bsVisite.DataSource = null;
             Thread threadAssistiti = null;
-            chiamataMensileToolStripMenuItem1.Enabled = false;
+            mnuDisattivaVisita.Enabled = false;
             // Only code 0 goes through Mille. Every other code goes through OpenProgress, which
             // passes _tipoRendicontazione on as the query type.
             if ((index == 0)) //mille
@@ -225,8 +225,8 @@ namespace MilleFlow.Galvevia
             threadAssistiti.IsBackground = true;
             threadAssistiti.Start();
 
-            _dlgAllOEsecuzion = new PleaseWaitDlg();
-            _dlgAllOEsecuzion.ShowDialog();
+            _pleaseWaitDlg = new PleaseWaitDlg();
+            _pleaseWaitDlg.ShowDialog();
         }
 
         /// <summary>
@@ -290,23 +290,23 @@ namespace MilleFlow.Galvevia
 
         private List<Assistito59Bis> ListaPazientiVisiteDaMillewin(DateTime dataInizio, DateTime dataFine, List<Assistito59Bis> assistiti, IdMwUser userMw, int tipologia, List<string> provenienza)
         {
-            DateTime a = DateTime.Now;
+            DateTime orario = DateTime.Now;
             log.Debug("Inizio Query");
-            log.Debug("Orario inizio: " + a.ToString("dd/MM/yyyy hh:mm:ss"));
+            log.Debug("Orario inizio: " + orario.ToString("dd/MM/yyyy hh:mm:ss"));
 
             List<Visita> visiteDA59 = mill.GetListaPPIPAdiADpAttive(dataInizio, dataFine, userMw, tipologia, provenienza);
 
-            TimeSpan Durata = DateTime.Now - a;
+            TimeSpan Durata = DateTime.Now - orario;
             int Delta = (int)Durata.TotalSeconds;
-            a = DateTime.Now;
+            orario = DateTime.Now;
             log.Debug("Fine query: " + Delta.ToString());
-            log.Debug("Orario fine: " + a.ToString("dd/MM/yyyy hh:mm:ss"));
+            log.Debug("Orario fine: " + orario.ToString("dd/MM/yyyy hh:mm:ss"));
 
             log.Debug("Inizio analisi dei risultati");
 
-            a = DateTime.Now;
+            orario = DateTime.Now;
             log.Debug("Inizio analisi dei risultati");
-            log.Debug("Orario inizio: " + a.ToString("dd/MM/yyyy hh:mm:ss"));
+            log.Debug("Orario inizio: " + orario.ToString("dd/MM/yyyy hh:mm:ss"));
 
             // Groups visits under their patient. Each patient is fetched from the practice
             // software only the first time one of their visits appears; later visits reuse the
@@ -326,11 +326,11 @@ namespace MilleFlow.Galvevia
                 }
                 paziente.Visite.Add(visita);
             }
-            Durata = DateTime.Now - a;
+            Durata = DateTime.Now - orario;
             Delta = (int)Durata.TotalSeconds;
-            a = DateTime.Now;
+            orario = DateTime.Now;
             log.Debug("Fine analisi: " + Delta.ToString());
-            log.Debug("Orario fine: " + a.ToString("dd/MM/yyyy hh:mm:ss"));
+            log.Debug("Orario fine: " + orario.ToString("dd/MM/yyyy hh:mm:ss"));
             log.Debug("Risultati: ");
 
             return assistiti;
@@ -385,22 +385,22 @@ namespace MilleFlow.Galvevia
                     _assistiti = GetRisultati(dp_dataInizio.Value, dp_dataFine.Value, _currentUser.IdMw, 0);
                     if (_assistiti.Count > 0)
                         _assistiti.Sort(new AssistitoSearcherCognome());
-                    this.bindingSource_1.DataSource = ListToArray(_assistiti);
+                    this.bsAssistiti.DataSource = ListToArray(_assistiti);
 
                     btn_NullificaAccessi.Enabled = (_assistiti.Count > 0);
                     btnReport.Enabled = (_assistiti.Count > 0);
                     // The single-visit deactivation menu is offered for this source only when
                     // there is something to act on.
-                    chiamataMensileToolStripMenuItem1.Enabled = (_tipoRendicontazione == 0 && _assistiti.Count > 0);
+                    mnuDisattivaVisita.Enabled = (_tipoRendicontazione == 0 && _assistiti.Count > 0);
 
                     ckb_checkTutti.Enabled = (_assistiti.Count > 0);
-                    _dlgAllOEsecuzion.ShouldCloseNow = true;
+                    _pleaseWaitDlg.ShouldCloseNow = true;
                 }
                 catch (Exception e)
                 {
                     log.Error(this, e);
                     _assistiti = new List<Assistito59Bis>();
-                    this.bindingSource_1.DataSource = _assistiti;
+                    this.bsAssistiti.DataSource = _assistiti;
                     btn_NullificaAccessi.Enabled = btnReport.Enabled = false;
                     MessageBox.Show(e.Message, "Errore", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -409,7 +409,7 @@ namespace MilleFlow.Galvevia
                     // Closes the wait dialog even when the query throws; otherwise ShowDialog in
                     // GetResults would never return. If the query threw, its error has been shown
                     // and the previous results dropped.
-                    _dlgAllOEsecuzion.ShouldCloseNow = true;
+                    _pleaseWaitDlg.ShouldCloseNow = true;
 
                     if (_assistiti != null && _assistiti.Count == 0)
                         MessageBox.Show("Nessun Dato trovato", "Informazione", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -433,30 +433,30 @@ namespace MilleFlow.Galvevia
                     _assistiti = GetRisultati(dp_dataInizio.Value, dp_dataFine.Value, _currentUser.IdMw, _tipoRendicontazione);
                     if (_assistiti.Count > 0)
                         _assistiti.Sort(new AssistitoSearcherCognome());
-                    this.bindingSource_1.DataSource = _assistiti;
+                    this.bsAssistiti.DataSource = _assistiti;
 
                     if (_assistiti.Count == 0)
                     {
-                        this.dgvAssistiti.DataSource = null;
+                        this.dgvVisite.DataSource = null;
                     }
                     btnReport.Enabled = (_assistiti.Count > 0);
                     // Here the deactivation menu is enabled only for type 3.
-                    chiamataMensileToolStripMenuItem1.Enabled = (_tipoRendicontazione == 3 && _assistiti.Count > 0);
+                    mnuDisattivaVisita.Enabled = (_tipoRendicontazione == 3 && _assistiti.Count > 0);
                     btn_NullificaAccessi.Enabled = (_assistiti.Count > 0);
                     ckb_checkTutti.Enabled = (_assistiti.Count > 0);
-                    _dlgAllOEsecuzion.ShouldCloseNow = true;
+                    _pleaseWaitDlg.ShouldCloseNow = true;
                 }
                 catch (Exception e)
                 {
                     log.Error(this, e);
                     _assistiti = new List<Assistito59Bis>();
-                    this.bindingSource_1.DataSource = _assistiti;
+                    this.bsAssistiti.DataSource = _assistiti;
                     btn_NullificaAccessi.Enabled = btnReport.Enabled = false;
                     MessageBox.Show(e.Message, "Errore", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
-                    _dlgAllOEsecuzion.ShouldCloseNow = true;
+                    _pleaseWaitDlg.ShouldCloseNow = true;
 
                     if (_assistiti != null && _assistiti.Count == 0)
                         MessageBox.Show("Nessun Dato trovato", "Informazione", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -599,20 +599,20 @@ namespace MilleFlow.Galvevia
 
         private void ckb_checkTutti_CheckedChanged(object sender, EventArgs e)
         {
-            bindingSource_1.DataSource = ListToArray(_assistiti);
+            bsAssistiti.DataSource = ListToArray(_assistiti);
         }
 
         /// <summary>
         /// Keeps the visit grid in step with the selected patient and empties it when nothing is
         /// selected.
         /// </summary>
-        private void bindingSource_1_CurrentChanged(object sender, EventArgs e)
+        private void bsAssistiti_CurrentChanged(object sender, EventArgs e)
         {
-            Assistito59Bis assistito = (Assistito59Bis)bindingSource_1.Current;
+            Assistito59Bis assistito = (Assistito59Bis)bsAssistiti.Current;
             if (assistito != null)
-                dgvAssistiti.DataSource = assistito.Visite;
+                dgvVisite.DataSource = assistito.Visite;
             else
-                dgvAssistiti.DataSource = null;
+                dgvVisite.DataSource = null;
         }
 
         private void rbMicro_CheckedChanged(object sender, EventArgs e)
@@ -627,8 +627,7 @@ namespace MilleFlow.Galvevia
         {
             // The title follows the combo text. Any text outside the four entries leaves it empty.
             string titolo = "";
-            string _tipoReport = cbo_source.Text;
-            switch (_tipoReport)
+            switch (cbo_source.Text)
             {
                 case "Da Millewin":
                     {
@@ -729,13 +728,13 @@ namespace MilleFlow.Galvevia
         /// today's date, then reloads from the same source so the grid no longer shows it. Any
         /// failure, including no row selected, is only logged.
         /// </summary>
-        private void chiamataMensileToolStripMenuItem1_Click(object sender, EventArgs e)
+        private void mnuDisattivaVisita_Click(object sender, EventArgs e)
         {
             try
             {
                 string dataDisattivazione = DateTime.Now.ToString("dd/MM/yyyy") + " :";
-                Assistito59Bis assistito = (Assistito59Bis)bindingSource_1.Current;
-                Visita v = (Visita)dgvAssistiti.CurrentRow.DataBoundItem;
+                Assistito59Bis assistito = (Assistito59Bis)bsAssistiti.Current;
+                Visita v = (Visita)dgvVisite.CurrentRow.DataBoundItem;
                 mill.DisattivaPPIP(assistito.Id, v.IdPrestazioneOvisita, dataDisattivazione);
                 SelectSource();
             }
@@ -787,14 +786,14 @@ namespace MilleFlow.Galvevia
             this.dp_dataInizio = new System.Windows.Forms.DateTimePicker();
             this.pnlGriglie = new System.Windows.Forms.Panel();
             this.txt_micro = new System.Windows.Forms.TextBox();
-            this.dgvAssistiti = new System.Windows.Forms.DataGridView();
+            this.dgvVisite = new System.Windows.Forms.DataGridView();
             this.colAccesso1 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colAccesso2 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colAccesso3 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colAccesso4 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.contextMenuAccessi = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.chiamataMensileToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-            this.bindingSource_2 = new System.Windows.Forms.BindingSource(this.components);
+            this.mnuDisattivaVisita = new System.Windows.Forms.ToolStripMenuItem();
+            this.bsVisite = new System.Windows.Forms.BindingSource(this.components);
             this.dgvPazienti = new System.Windows.Forms.DataGridView();
             this.colPaziente1 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colPaziente2 = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -802,7 +801,7 @@ namespace MilleFlow.Galvevia
             this.colPaziente4 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colPaziente5 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colPaziente6 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.bindingSource_1 = new System.Windows.Forms.BindingSource(this.components);
+            this.bsAssistiti = new System.Windows.Forms.BindingSource(this.components);
             this.pnlTitolo = new System.Windows.Forms.Panel();
             this.btn_hide = new System.Windows.Forms.Button();
             this.lblTitolo = new System.Windows.Forms.Label();
@@ -810,11 +809,11 @@ namespace MilleFlow.Galvevia
             this.pnlFiltri.SuspendLayout();
             this.grpRendicontazione.SuspendLayout();
             this.pnlGriglie.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.dgvAssistiti)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvVisite)).BeginInit();
             this.contextMenuAccessi.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.bindingSource_2)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.bsVisite)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.dgvPazienti)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.bindingSource_1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.bsAssistiti)).BeginInit();
             this.pnlTitolo.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -971,7 +970,7 @@ namespace MilleFlow.Galvevia
             this.btn_estrai.TabIndex = 4;
             this.btn_estrai.Text = "";
             this.btn_estrai.UseVisualStyleBackColor = true;
-            this.btn_estrai.Click += new System.EventHandler(this.cbo_select_source_SelectedIndexChanged);
+            this.btn_estrai.Click += new System.EventHandler(this.btn_estrai_Click);
             // 
             // lbl_al
             // 
@@ -1016,7 +1015,7 @@ namespace MilleFlow.Galvevia
             // pnlGriglie
             // 
             this.pnlGriglie.Controls.Add(this.txt_micro);
-            this.pnlGriglie.Controls.Add(this.dgvAssistiti);
+            this.pnlGriglie.Controls.Add(this.dgvVisite);
             this.pnlGriglie.Controls.Add(this.dgvPazienti);
             this.pnlGriglie.Dock = System.Windows.Forms.DockStyle.Fill;
             this.pnlGriglie.Location = new System.Drawing.Point(0, 91);
@@ -1033,28 +1032,28 @@ namespace MilleFlow.Galvevia
             this.txt_micro.Size = new System.Drawing.Size(14, 189);
             this.txt_micro.TabIndex = 2;
             // 
-            // dgvAssistiti
+            // dgvVisite
             // 
-            this.dgvAssistiti.AllowUserToAddRows = false;
-            this.dgvAssistiti.AllowUserToDeleteRows = false;
-            this.dgvAssistiti.AutoGenerateColumns = false;
-            this.dgvAssistiti.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.dgvAssistiti.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.dgvVisite.AllowUserToAddRows = false;
+            this.dgvVisite.AllowUserToDeleteRows = false;
+            this.dgvVisite.AutoGenerateColumns = false;
+            this.dgvVisite.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dgvVisite.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.colAccesso1,
             this.colAccesso2,
             this.colAccesso3,
             this.colAccesso4});
-            this.dgvAssistiti.ContextMenuStrip = this.contextMenuAccessi;
-            this.dgvAssistiti.DataSource = this.bindingSource_2;
-            this.dgvAssistiti.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.dgvAssistiti.Location = new System.Drawing.Point(0, 173);
-            this.dgvAssistiti.Name = "dgvAssistiti";
-            this.dgvAssistiti.ReadOnly = true;
-            this.dgvAssistiti.RowHeadersVisible = false;
-            this.dgvAssistiti.RowHeadersWidth = 51;
-            this.dgvAssistiti.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.dgvAssistiti.Size = new System.Drawing.Size(710, 189);
-            this.dgvAssistiti.TabIndex = 1;
+            this.dgvVisite.ContextMenuStrip = this.contextMenuAccessi;
+            this.dgvVisite.DataSource = this.bsVisite;
+            this.dgvVisite.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.dgvVisite.Location = new System.Drawing.Point(0, 173);
+            this.dgvVisite.Name = "dgvVisite";
+            this.dgvVisite.ReadOnly = true;
+            this.dgvVisite.RowHeadersVisible = false;
+            this.dgvVisite.RowHeadersWidth = 51;
+            this.dgvVisite.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.dgvVisite.Size = new System.Drawing.Size(710, 189);
+            this.dgvVisite.TabIndex = 1;
             // 
             // colAccesso1
             // 
@@ -1102,21 +1101,21 @@ namespace MilleFlow.Galvevia
             // 
             this.contextMenuAccessi.ImageScalingSize = new System.Drawing.Size(20, 20);
             this.contextMenuAccessi.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.chiamataMensileToolStripMenuItem1});
+            this.mnuDisattivaVisita});
             this.contextMenuAccessi.Name = "contextMenuAccessi";
             this.contextMenuAccessi.Size = new System.Drawing.Size(254, 28);
             // 
-            // chiamataMensileToolStripMenuItem1
+            // mnuDisattivaVisita
             // 
-            this.chiamataMensileToolStripMenuItem1.Enabled = false;
-            this.chiamataMensileToolStripMenuItem1.Name = "chiamataMensileToolStripMenuItem1";
-            this.chiamataMensileToolStripMenuItem1.Size = new System.Drawing.Size(253, 24);
-            this.chiamataMensileToolStripMenuItem1.Text = "";
-            this.chiamataMensileToolStripMenuItem1.Click += new System.EventHandler(this.chiamataMensileToolStripMenuItem1_Click);
+            this.mnuDisattivaVisita.Enabled = false;
+            this.mnuDisattivaVisita.Name = "mnuDisattivaVisita";
+            this.mnuDisattivaVisita.Size = new System.Drawing.Size(253, 24);
+            this.mnuDisattivaVisita.Text = "";
+            this.mnuDisattivaVisita.Click += new System.EventHandler(this.mnuDisattivaVisita_Click);
             // 
-            // bindingSource_2
+            // bsVisite
             // 
-            this.bindingSource_2.DataSource = typeof(Beans.PPIP);
+            this.bsVisite.DataSource = typeof(Beans.PPIP);
             // 
             // dgvPazienti
             // 
@@ -1131,7 +1130,7 @@ namespace MilleFlow.Galvevia
             this.colPaziente4,
             this.colPaziente5,
             this.colPaziente6});
-            this.dgvPazienti.DataSource = this.bindingSource_1;
+            this.dgvPazienti.DataSource = this.bsAssistiti;
             this.dgvPazienti.Dock = System.Windows.Forms.DockStyle.Top;
             this.dgvPazienti.Location = new System.Drawing.Point(0, 0);
             this.dgvPazienti.Name = "dgvPazienti";
@@ -1197,10 +1196,10 @@ namespace MilleFlow.Galvevia
             this.colPaziente6.Name = "colPaziente6";
             this.colPaziente6.ReadOnly = true;
             // 
-            // bindingSource_1
+            // bsAssistiti
             // 
-            this.bindingSource_1.DataSource = typeof(Beans.Assistito59Bis);
-            this.bindingSource_1.CurrentChanged += new System.EventHandler(this.bindingSource_1_CurrentChanged);
+            this.bsAssistiti.DataSource = typeof(Beans.Assistito59Bis);
+            this.bsAssistiti.CurrentChanged += new System.EventHandler(this.bsAssistiti_CurrentChanged);
             // 
             // pnlTitolo
             // 
@@ -1255,11 +1254,11 @@ namespace MilleFlow.Galvevia
             this.grpRendicontazione.PerformLayout();
             this.pnlGriglie.ResumeLayout(false);
             this.pnlGriglie.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.dgvAssistiti)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvVisite)).EndInit();
             this.contextMenuAccessi.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.bindingSource_2)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.bsVisite)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.dgvPazienti)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.bindingSource_1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.bsAssistiti)).EndInit();
             this.pnlTitolo.ResumeLayout(false);
             this.ResumeLayout(false);
         }
@@ -1275,12 +1274,12 @@ namespace MilleFlow.Galvevia
         private System.Windows.Forms.Button btn_estrai;
         private System.Windows.Forms.CheckBox ckb_checkTutti;
         private System.Windows.Forms.DataGridView dgvPazienti;
-        private System.Windows.Forms.BindingSource bindingSource_1;
+        private System.Windows.Forms.BindingSource bsAssistiti;
         private System.Windows.Forms.GroupBox grpTipoFile;
         private System.Windows.Forms.RadioButton rbMacro;
         private System.Windows.Forms.RadioButton rbMicro;
-        private System.Windows.Forms.DataGridView dgvAssistiti;
-        private System.Windows.Forms.BindingSource bindingSource_2;
+        private System.Windows.Forms.DataGridView dgvVisite;
+        private System.Windows.Forms.BindingSource bsVisite;
         private System.Windows.Forms.TextBox txt_micro;
         private System.Windows.Forms.Button btnReport;
         private System.Windows.Forms.ComboBox cbo_source;
@@ -1289,7 +1288,7 @@ namespace MilleFlow.Galvevia
         private System.Windows.Forms.RadioButton rb_settimanale;
         private System.Windows.Forms.RadioButton rb_libera;
         private System.Windows.Forms.ContextMenuStrip contextMenuAccessi;
-        private System.Windows.Forms.ToolStripMenuItem chiamataMensileToolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem mnuDisattivaVisita;
         private System.Windows.Forms.Panel pnlTitolo;
         private System.Windows.Forms.Label lblTitolo;
         private System.Windows.Forms.DataGridViewTextBoxColumn colPaziente1;
