@@ -78,8 +78,7 @@ namespace MilleFlow
             ConfiguraLog();
 
             // Opens the practice database to read the region code.
-            LogicaComune oMilleFlowBridge = new LogicaComune();
-            regione = oMilleFlowBridge.GetRegione();
+            regione = new LogicaComune().GetRegione();
 
             // A code other than CAM, PIE or TOS leaves logicIDE null, and WMain_Shown then reports
             // an installation error and closes.
@@ -88,21 +87,21 @@ namespace MilleFlow
                 logicIDE = new MilleFlow.Galvevia.GalveviaLogicIDE();
 
 
-                ((GalveviaLogicIDE)logicIDE).PrepareForms(this);
+                logicIDE.PrepareForms(this);
             }
             else if (regione == "PIE")
             {
                 logicIDE = new MilleFlow.Cyvinia.CyviniaLogicIDE();
 
 
-                ((CyviniaLogicIDE)logicIDE).PrepareForms(this);
+                logicIDE.PrepareForms(this);
             }
             else if (regione == "TOS")
             {
                 logicIDE = new MilleFlow.Tornerix.TornerixLogicIDE();
 
 
-                ((Tornerix.TornerixLogicIDE)logicIDE).PrepareForms(this);
+                logicIDE.PrepareForms(this);
             }
         }
         #endregion Constructor
@@ -157,15 +156,11 @@ namespace MilleFlow
         {
             // Always true, so closing is never cancelled. The flags only decide whether the
             // session is disconnected.
-            bool result = true;
-            if (true)
+            if (disconnetti)
             {
-                if (disconnetti)
-                {
-                    this.Disconnetti();
-                }
+                this.Disconnetti();
             }
-            return result;
+            return true;
         }
 
         private void Disconnetti()

@@ -148,7 +148,6 @@ namespace DAO_BASE
                     sc.ProxyPassword = credentialsWithProxy.ProxyPassword;
                 }
 
-                string _action = DateTime.Now.Ticks.ToString();
                 result = sc.GetSamlAssertion(credentialsWithProxy.Username, credentialsWithProxy.Password, auth, config.CertificateToEncryptPassword, cert, server_name, SOAP_ACTION_GET_ASSERTION);
 
                 // The cache expiry comes from the token itself, so the validity check decides
@@ -222,8 +221,6 @@ namespace DAO_BASE
                 // An empty server name is passed, unlike the SAML path which uses the region's
                 // configured server.
                 DateTime time_sync_date = SoapBaseClient.time_sync2(string.Empty);
-                string Created = String.Empty;
-                string Timeout = String.Empty;
                 sc.UpdatePassword(certificateToEncryptPwd, cert, username, Nonce, oldPassword, newPassword, time_sync_date, SOAP_ACTION_UPDATE_PASSWORD);
             }
             catch (Exception e)
@@ -303,7 +300,7 @@ namespace DAO_BASE
                 {
                     if (!String.IsNullOrEmpty(str = (string)saml["use_saml_auth"]))
                     {
-                        returnValue.UseSAMLAuth = ((string)str).Equals("1");
+                        returnValue.UseSAMLAuth = str.Equals("1");
                     }
                 }
 
@@ -337,7 +334,7 @@ namespace DAO_BASE
                 {
                     if (!String.IsNullOrEmpty(str = (string)saml["use_test_values"]))
                     {
-                        returnValue.UseTestValues = ((string)str).Equals("1");
+                        returnValue.UseTestValues = str.Equals("1");
                     }
                 }
                 // Test overrides, including the request context, are read only while
@@ -473,10 +470,10 @@ namespace DAO_BASE
         public static string ReadSyncServer(string projectId, string codiceRegione)
         {
             string returnvalue = null;
-            string test_sqlsrv = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion($"mw_gate\\{projectId}", "ntp_url", codiceRegione);
-            if (!string.IsNullOrEmpty(test_sqlsrv))
+            string ntp_url = (string)ManagerProxy.getInstance().PropertiesManager.getResourceForRegion($"mw_gate\\{projectId}", "ntp_url", codiceRegione);
+            if (!string.IsNullOrEmpty(ntp_url))
             {
-                returnvalue = test_sqlsrv;
+                returnvalue = ntp_url;
             }
             return returnvalue;
         }

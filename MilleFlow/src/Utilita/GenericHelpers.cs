@@ -22,8 +22,8 @@ namespace MilleFlow.Utilita
         public static DateTime GetFirstDayOfWeek(this DateTime sourceDateTime)
         {
             // For a Wednesday (3) this subtracts 3 days.
-            DayOfWeek daysOffset = (DayOfWeek)(0 - (int)sourceDateTime.DayOfWeek);
-            sourceDateTime = sourceDateTime.AddDays((int)daysOffset);
+            int daysOffset = 0 - (int)sourceDateTime.DayOfWeek;
+            sourceDateTime = sourceDateTime.AddDays(daysOffset);
 
             return sourceDateTime;
         }
@@ -36,8 +36,8 @@ namespace MilleFlow.Utilita
         public static DateTime GetLastDayOfWeek(this DateTime sourceDateTime)
         {
             // For a Wednesday this adds 3 days to reach Saturday.
-            DayOfWeek daysOffset = (DayOfWeek)(6 - (int)sourceDateTime.DayOfWeek);
-            sourceDateTime = sourceDateTime.AddDays((int)daysOffset);
+            int daysOffset = 6 - (int)sourceDateTime.DayOfWeek;
+            sourceDateTime = sourceDateTime.AddDays(daysOffset);
 
             return sourceDateTime;
         }

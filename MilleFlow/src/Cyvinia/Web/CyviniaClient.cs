@@ -560,8 +560,7 @@ namespace MilleFlow.Cyvinia.Web
             // exhaust the host's connection limit and the next call times out.
             using (var response = (HttpWebResponse)connection.GetResponse())
             {
-                var retval = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                return retval;
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
             }
         }
 
