@@ -71,15 +71,15 @@ namespace MilleFlow.Cyvinia
         /// </summary>
         public SPICodes GetCodicePPIP(string idMwPpip, string codiceASL, TipoContratto contratto )
         {
-            SPICodes sPICodes= null;
+            SPICodes codes= null;
             try
             {
                 // The private contract uses the "PSPI" variant, and every other contract type uses
                 // "SPI".
-                String type0 = "SPI";
+                String type = "SPI";
                 if (contratto == TipoContratto.Privato)
                 {
-                    type0 = "PSPI";
+                    type = "PSPI";
                 }
                 if (this.cyvinia_trans != null )
                 {
@@ -88,52 +88,52 @@ namespace MilleFlow.Cyvinia
                     if (CyviniaUtils.IsTest() )
                     {
                         
-                        sPICodes = FindSPICodes(this.cyvinia_trans.test, idMwPpip, type0);
+                        codes = FindSPICodes(this.cyvinia_trans.test, idMwPpip, type);
                     }
                     else
                     {
                         switch (codiceASL)
                         {
                             case "213":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl213, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl213, idMwPpip, type);
                                 break;
                             case "301":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl301, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl301, idMwPpip, type);
                                 break;
                             case "212":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl212, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl212, idMwPpip, type);
                                 break;
                             case "210":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl210, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl210, idMwPpip, type);
                                 break;
                             case "211":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl211, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl211, idMwPpip, type);
                                 break;
                             case "208":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl208, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl208, idMwPpip, type);
                                 break;
                             case "203":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl203, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl203, idMwPpip, type);
                                 break;
                             case "204":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl204, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl204, idMwPpip, type);
                                 break;
                             case "205":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl205, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl205, idMwPpip, type);
                                 break;
                             case "206":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl206, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl206, idMwPpip, type);
                                 break;
                             case "207":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl207, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl207, idMwPpip, type);
                                 break;
                             case "209":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.Asl209, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.Asl209, idMwPpip, type);
                                 break;
                             // "ASL_TEST" reaches the test table even when the environment is not
                             // set to test.
                             case "ASL_TEST":
-                                sPICodes = FindSPICodes(this.cyvinia_trans.test, idMwPpip, type0);
+                                codes = FindSPICodes(this.cyvinia_trans.test, idMwPpip, type);
                                 break;
                             // The logged text has no separator, so "Unrecognized ASL999" means
                             // codiceASL was "999".
@@ -150,7 +150,7 @@ namespace MilleFlow.Cyvinia
             {
                 this.Logger.Error(e);
             }
-            return sPICodes;
+            return codes;
         }
 
         /// <summary>
@@ -166,18 +166,18 @@ namespace MilleFlow.Cyvinia
                 // and the method returns null.
                 if (path.ContainsKey(idMwPpip))
                 {
-                    SPICodes[] sPICodes0 = path[idMwPpip];
-                    if (sPICodes0.Length == 1)
+                    SPICodes[] entries = path[idMwPpip];
+                    if (entries.Length == 1)
                     {
-                        codes = sPICodes0[0];
+                        codes = entries[0];
                     }
-                    else if (sPICodes0.Length > 1)
+                    else if (entries.Length > 1)
                     {
-                        foreach (SPICodes sPICodes1 in sPICodes0)
+                        foreach (SPICodes entry in entries)
                         {
-                            if (sPICodes1.Type == type)
+                            if (entry.Type == type)
                             {
-                                codes = sPICodes1;
+                                codes = entry;
                             }
                         }
                     }
@@ -198,10 +198,10 @@ namespace MilleFlow.Cyvinia
         {
             List<string> listString = new List<string>();
             Dictionary<string, SPICodes[]> asl = null;
-            String type0 = "SPI";
+            String type = "SPI";
             if (contratto == TipoContratto.Privato)
             {
-                type0 = "PSPI";
+                type = "PSPI";
             }
             try
             {
@@ -288,11 +288,11 @@ namespace MilleFlow.Cyvinia
                         }
                         else if (v.Value.Length > 1)
                         {
-                            foreach (SPICodes sPICodes1 in v.Value)
+                            foreach (SPICodes entry in v.Value)
                             {
-                                if (sPICodes1.Type == type0)
+                                if (entry.Type == type)
                                 {
-                                    if (!String.IsNullOrEmpty(sPICodes1.Id) || !String.IsNullOrEmpty(sPICodes1.Spi))
+                                    if (!String.IsNullOrEmpty(entry.Id) || !String.IsNullOrEmpty(entry.Spi))
                                     {
                                         listString.Add(v.Key);
                                     }

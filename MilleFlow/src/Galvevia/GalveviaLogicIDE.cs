@@ -62,7 +62,7 @@ namespace MilleFlow.Galvevia
         /// </returns>
         public string CheckPrerequisiti(BE.IUser medicoCorrente)
         {
-            string noTes = null;
+            string errore = null;
             // The cast throws InvalidCastException when the host passes a user that is not an
             // IPdsUser, so this module only works with users that carry the region, ASL and
             // district codes.
@@ -79,39 +79,39 @@ namespace MilleFlow.Galvevia
             {
                 // The message is built by appending one phrase for each failing code. A null
                 // return means every code passed.
-                noTes = "Il medico corrente ha in codice fiscale in sessione,tuttavia non e ";
+                errore = "Il medico corrente ha in codice fiscale in sessione,tuttavia non e ";
 
                 if (string.IsNullOrEmpty(utente.CodiceAsl))
                 {
-                    noTes += "presente in nessuna ASL. ";
+                    errore += "presente in nessuna ASL. ";
                 }
 
                 if (string.IsNullOrEmpty(utente.CodiceDistretto))
                 {
-                    noTes += "presente in nessun Distretto. ";
+                    errore += "presente in nessun Distretto. ";
                 }
                 if (string.IsNullOrEmpty(utente.CodiceRegione))
                 {
-                    noTes += "presente in nessuna Regione. ";
+                    errore += "presente in nessuna Regione. ";
                 }
                 // An empty code matches both its "presente in nessuna" phrase above and this one,
                 // so the message can name the same missing code twice.
                 if (string.IsNullOrEmpty(utente.CodiceRegione) || utente.CodiceRegione.Length != 3 )
                 {
-                    noTes += "non viene individuata alcuna Regione, ";
+                    errore += "non viene individuata alcuna Regione, ";
                 }
                 if (string.IsNullOrEmpty(utente.CodiceAsl) || utente.CodiceAsl.Length != 3)
                 {
-                    noTes += "non viene individuata alcuna Asl, ";
+                    errore += "non viene individuata alcuna Asl, ";
                 }
                 if (string.IsNullOrEmpty(utente.CodiceDistretto) || utente.CodiceDistretto.Length != 2)
                 {
-                    noTes += "non viene individuato alcun Distretto, ";
+                    errore += "non viene individuato alcun Distretto, ";
                 }
              
-                noTes += "il modulo MillePPIP \n\n Verificare che le proprieta riguardanti il Distretto a cui appartiente (posizione geografica del Distretto)";
+                errore += "il modulo MillePPIP \n\n Verificare che le proprieta riguardanti il Distretto a cui appartiente (posizione geografica del Distretto)";
             }
-            return noTes;
+            return errore;
         }//CheckPrerequisiti
 
         /// <summary>

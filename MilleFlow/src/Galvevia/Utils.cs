@@ -11,11 +11,11 @@ namespace MilleFlow.Galvevia
        /// <summary>
        /// converte PpipPediatra in codice mw elemento
        /// </summary>
-       public static String PPIPtoMw(StruttureDati.PpipPediatra pippo)
+       public static String PPIPtoMw(StruttureDati.PpipPediatra ppip)
         {
             // Unknown or unmapped values fall through to the default and give an empty string,
             // never null. Callers should test for an empty result, not for null.
-            switch (pippo)
+            switch (ppip)
             {
                 case StruttureDati.PpipPediatra.SUTURA_FERITA_SUPERFICIALE:
                     return "clSrCon_00695_0002";
@@ -128,12 +128,12 @@ namespace MilleFlow.Galvevia
         /// <summary>
         /// converte PpipMMG in codice mw elemento
         /// </summary>
-        public static String PPIPtoMw(StruttureDati.PpipMMG pippo)
+        public static String PPIPtoMw(StruttureDati.PpipMMG ppip)
         {
             // This overload covers the general practitioner list. Several codes are the same
             // strings used by the paediatric overload, so a code alone does not tell which list it
             // came from. The default still returns an empty string.
-            switch (pippo)
+            switch (ppip)
             {
                 case StruttureDati.PpipMMG.SUTURA_DI_FERITA_SUPERFICIALE:
                     return "clSrCon_00695_0002";

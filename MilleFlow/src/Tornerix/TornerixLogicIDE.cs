@@ -17,14 +17,14 @@ namespace MilleFlow.Tornerix
         /// <summary>
         /// Item di menu
         /// </summary>
-        private MenuItem _menuItem4;
+        private MenuItem _mnuReportPpip;
 
         /// <summary>
         /// Form Corrente
         /// </summary>
         private Form _formCorrente;
 
-        private ctrlPPIP _ctrlPPIP1;
+        private ctrlPPIP _ctrlPPIP;
 
         /// <summary>
         /// The control is added hidden, so it appears only when the menu item is clicked. Must run
@@ -35,12 +35,12 @@ namespace MilleFlow.Tornerix
             _formCorrente = padre;
 
 
-            _ctrlPPIP1 = new ctrlPPIP();
-            _ctrlPPIP1.Hide();
+            _ctrlPPIP = new ctrlPPIP();
+            _ctrlPPIP.Hide();
 
-            padre.Controls.Add(_ctrlPPIP1);
+            padre.Controls.Add(_ctrlPPIP);
 
-            _menuItem4 = new MenuItem();
+            _mnuReportPpip = new MenuItem();
 
         }
 
@@ -84,12 +84,12 @@ namespace MilleFlow.Tornerix
 
         public MenuItem[] PopulateMenuList()
         {
-            MenuItem[] m = { _menuItem4 };
-            _menuItem4.Index = 1;
-            _menuItem4.Text = @"&Report PPIP";
+            MenuItem[] m = { _mnuReportPpip };
+            _mnuReportPpip.Index = 1;
+            _mnuReportPpip.Text = @"&Report PPIP";
             // Each call adds another Click handler, so calling this more than once would open the
             // view once per handler.
-            _menuItem4.Click += MenuItem4Click;
+            _mnuReportPpip.Click += mnuReportPpip_Click;
 
             return m;
         }
@@ -104,8 +104,8 @@ namespace MilleFlow.Tornerix
 
         public void Inizializza(IUser medicoCorrente, IMillewin mille)
         {
-            _ctrlPPIP1.SetMedico(medicoCorrente, mille);
-            _menuItem4.Enabled = true;
+            _ctrlPPIP.SetMedico(medicoCorrente, mille);
+            _mnuReportPpip.Enabled = true;
         }
 
         /// <summary>
@@ -113,11 +113,11 @@ namespace MilleFlow.Tornerix
         /// </summary>
         /// <param name="o"></param>
         /// <param name="e"></param>
-        private void MenuItem4Click(object o, EventArgs e)
+        private void mnuReportPpip_Click(object o, EventArgs e)
         {
-            if (_menuItem4.Enabled)
+            if (_mnuReportPpip.Enabled)
             {
-                VisualizzaControllo(_ctrlPPIP1);
+                VisualizzaControllo(_ctrlPPIP);
             }
         }
 
