@@ -9,7 +9,7 @@ using Xunit;
 namespace MilleFlow.Tests
 {
     /// <summary>
-    /// Job 1: the program started with the practice host's command line. This assembly is the host
+    /// The program started with the practice host's command line. This assembly is the host
     /// (Ospite.Main), so that the window reads the arguments given here.
     /// </summary>
     public class AvvioTest

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace MilleFlow.Tests
 {
-    /// <summary>Jobs 6 to 9: the PIE module and the Cyvinia regional service's replacement.</summary>
+    /// <summary>The PIE module and the Cyvinia regional service's replacement.</summary>
     public class CyviniaTest
     {
         private const string Url = "http://127.0.0.1:8775/GELrest";

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace MilleFlow.Tests
 {
-    /// <summary>Jobs 11 to 17: the DAOBASE library through ManagerProxy.</summary>
+    /// <summary>The DAOBASE library through ManagerProxy.</summary>
     public class DaoBaseTest : IDisposable
     {
         private const string Radice = @"SOFTWARE\Millennium-Teltaza";

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace MilleFlow.Tests
 {
-    /// <summary>Jobs 2 to 5: the CAM module (Parametri PPIP, Stampa PPIP, Stampa Estrazione).</summary>
+    /// <summary>The CAM module (Parametri PPIP, Stampa PPIP, Stampa Estrazione).</summary>
     public class GalveviaTest
     {
         private static readonly DateTime Mese = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);

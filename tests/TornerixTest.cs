@@ -12,7 +12,7 @@ using Xunit;
 
 namespace MilleFlow.Tests
 {
-    /// <summary>Job 10: the TOS module (Report PPIP).</summary>
+    /// <summary>The TOS module (Report PPIP).</summary>
     public class TornerixTest
     {
         private static readonly DateTime Mese = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
