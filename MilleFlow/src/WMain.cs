@@ -12,8 +12,6 @@ using log4net;
 using Millennium.Millewin.Contract;
 using MilleFlow.Utilita;
 using System.ComponentModel;
-using MilleFlow.Galvevia;
-using MilleFlow.Cyvinia;
 
 namespace MilleFlow
 {
