@@ -51,6 +51,13 @@ namespace MilleFlow.Tests
             {
                 Credenziali();
                 var schermo = programma.Apri<MilleFlow.Cyvinia.ctrlPPIP>("Visualizza dati");
+                // A shorter list after the second row was chosen: its patient's PPIP are shown.
+                Elenco(schermo, 1);
+                Banco.Campo<BindingSource>(schermo, "bsPazienti").Position = 1;
+                Elenco(schermo, 2);
+                Paziente rimasto = Banco.Campo<List<Paziente>>(schermo, "pazienti").Single();
+                Assert.Same(Banco.Campo<Dictionary<string, List<PPIP>>>(schermo, "ppipPazienti")[rimasto.IdMw.IdStr], Banco.Campo<DataGridView>(schermo, "dtgPpip").DataSource);
+
                 Assert.Equal(new[] { "P_P1", "P_P2", "P_P3", "P_P6" }, Elenco(schermo, 0));
                 Assert.Equal(new[] { "Bruni", "Bruno" }, Banco.Campo<List<Paziente>>(schermo, "pazienti").Select(p => p.Cognome).OrderBy(c => c));
 
@@ -117,6 +124,7 @@ namespace MilleFlow.Tests
                 Banco.Campo<TextBox>(schermo, "txtCodiceFiscale").Text = "brnmra50p70l219f";
                 Banco.Clicca(schermo, "cmdCerca");
                 Assert.Equal("Bruni", pazienti.Cast<Paziente>().Single().Cognome);
+                Assert.Equal("91.49.2", ((List<PrestazioniCyvinia>)Banco.Campo<DataGridView>(schermo, "dtgAutorizzate").DataSource).Single().COD);
                 Banco.Campo<TextBox>(schermo, "txtCodiceFiscale").Text = "XXXXXX00X00X000X";
                 Banco.Clicca(schermo, "cmdCerca");
                 Assert.Equal("Nessun paziente trovato", programma.Dialoghi.Messaggi.Last());

@@ -123,6 +123,14 @@ namespace MilleFlow.Tests
                 Banco.Clicca(schermo, "mnuDisattivaVisita");
                 Assert.Equal(new[] { "P_C1", "P_C2", "P_C3", "P_C4", "V_C1", "V_C3", "V_C4", "V_C5", "V_C6", "V_C7" }, Banco.Attive("MED_CAM_1"));
                 Assert.Equal(new[] { "V_C1" }, Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti")[1].Visite.Select(v => v.IdPrestazioneOvisita));
+
+                // The last visit of the patient in the last row: that patient leaves the list, the other stays, and no message is shown.
+                visite.CurrentCell = visite.Rows[0].Cells[0];
+                Banco.Clicca(schermo, "mnuDisattivaVisita");
+                Assert.Equal(new[] { "Amato" }, Banco.Campo<List<Assistito59Bis>>(schermo, "_assistiti").Select(a => a.Cognome));
+                Assert.Equal(1, Banco.Campo<DataGridView>(schermo, "dgvPazienti").Rows.Count);
+                Assert.True(Banco.Campo<Button>(schermo, "btn_NullificaAccessi").Enabled);
+                Assert.Empty(programma.Dialoghi.Messaggi);
             }
         }
 
@@ -146,6 +154,14 @@ namespace MilleFlow.Tests
                 Assert.Equal(210, righe[1].Length);
                 Assert.EndsWith("01", righe[1]);
                 Assert.Equal(new[] { "P_C3", "P_C4" }, Banco.Attive("MED_CAM_1").Where(id => id.StartsWith("P_")));
+
+                // A shorter list after the second row was chosen: its patient's PPIP are shown.
+                Banco.Esegui("UPDATE ppip SET attivo = true");
+                Banco.Clicca(schermo, "cmdVisualizza");
+                Banco.Campo<BindingSource>(schermo, "bsAssistiti").Position = 1;
+                Banco.Esegui("UPDATE ppip SET attivo = false WHERE id_prestazione = 'P_C1'");
+                Banco.Clicca(schermo, "cmdVisualizza");
+                Assert.Same(Banco.Campo<List<Assistito59Bis>>(schermo, "assistiti").Single().Ppips, Banco.Campo<DataGridView>(schermo, "dtgPpip").DataSource);
 
                 Banco.Clicca(schermo, "cmdStampa");
                 Assert.Contains("Failed to unlock DebenuPDFLibraryDLL1014.dll", log());

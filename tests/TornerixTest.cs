@@ -78,6 +78,19 @@ namespace MilleFlow.Tests
                 Assert.DoesNotContain("P_T6", Banco.Attive("MED_TOS_1"));
                 Assert.Empty(Banco.Campo<List<Assistito59Bis>>(schermo, "assistiti"));
                 Assert.Equal("Non ci sono elementi da esportare", programma.Dialoghi.Messaggi.Last());
+
+                // The only PPIP of the patient in the last row: that patient leaves the list, the other stays, and no error is shown.
+                Banco.Campo<ComboBox>(schermo, "cboTipo").SelectedIndex = 0;
+                Banco.Clicca(schermo, "cmdVisualizzaPPIP");
+                programma.Dialoghi.Messaggi.Clear();
+                Banco.Campo<BindingSource>(schermo, "bsAssistiti").Position = 1;
+                ppip.CurrentCell = ppip.Rows[0].Cells[0];
+                Banco.Clicca(schermo, "mnuDisattivaPpip");
+                Assert.DoesNotContain("P_T1", Banco.Attive("MED_TOS_1"));
+                Assert.Equal(new[] { "Lombardi" }, Banco.Campo<List<Assistito59Bis>>(schermo, "assistiti").Select(a => a.Cognome));
+                Assert.Equal(1, Banco.Campo<DataGridView>(schermo, "dtgAssistiti").Rows.Count);
+                Assert.True(Banco.Campo<Button>(schermo, "cmdExportPPIP").Enabled);
+                Assert.Empty(programma.Dialoghi.Messaggi);
             }
         }
 

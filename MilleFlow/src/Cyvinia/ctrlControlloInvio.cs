@@ -87,6 +87,7 @@ namespace MilleFlow.Cyvinia
             try
             {
                 trovati = logica.SearchPatient(medico.IdMw.IdStr, txtCognome.Text.Trim(), txtNome.Text.Trim(), txtCodiceFiscale.Text.Trim().ToUpperInvariant());
+                bsPazienti.Position = Math.Min(bsPazienti.Position, trovati == null ? 0 : trovati.Count - 1);
                 bsPazienti.DataSource = trovati ?? new List<Beans.Paziente>();
                 bsPazienti.ResetBindings(false);
             }

@@ -88,6 +88,7 @@ namespace MilleFlow.Cyvinia
             {
                 ppipPazienti = logica.GetPazientiPpip(medico.IdMw.IdStr, dtpDal.Value.Date, dtpFino.Value.Date, cboEstrazione.SelectedIndex);
                 pazienti = logica.CleanPazCorrettiCanBeSearched(ppipPazienti.Keys.ToList());
+                bsPazienti.Position = Math.Min(bsPazienti.Position, pazienti.Count - 1);
                 bsPazienti.DataSource = pazienti;
                 bsPazienti.ResetBindings(false);
                 cmdInvia.Enabled = pazienti.Count > 0;

@@ -385,6 +385,8 @@ namespace MilleFlow.Galvevia
                     _assistiti = GetRisultati(dp_dataInizio.Value, dp_dataFine.Value, _currentUser.IdMw, 0);
                     if (_assistiti.Count > 0)
                         _assistiti.Sort(new AssistitoSearcherCognome());
+                    // The selected row is brought within a shorter list before the grid takes it.
+                    this.bsAssistiti.Position = Math.Min(this.bsAssistiti.Position, _assistiti.Count - 1);
                     this.bsAssistiti.DataSource = ListToArray(_assistiti);
 
                     btn_NullificaAccessi.Enabled = (_assistiti.Count > 0);
@@ -433,6 +435,7 @@ namespace MilleFlow.Galvevia
                     _assistiti = GetRisultati(dp_dataInizio.Value, dp_dataFine.Value, _currentUser.IdMw, _tipoRendicontazione);
                     if (_assistiti.Count > 0)
                         _assistiti.Sort(new AssistitoSearcherCognome());
+                    this.bsAssistiti.Position = Math.Min(this.bsAssistiti.Position, _assistiti.Count - 1);
                     this.bsAssistiti.DataSource = _assistiti;
 
                     if (_assistiti.Count == 0)

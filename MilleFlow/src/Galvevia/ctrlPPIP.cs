@@ -107,6 +107,7 @@ namespace MilleFlow.Galvevia
                     assistito.Ppips.Add(ppip);
                 }
                 assistiti.Sort((p1, p2) => string.Compare(p1.Cognome + " " + p1.Nome, p2.Cognome + " " + p2.Nome, StringComparison.Ordinal));
+                bsAssistiti.Position = Math.Min(bsAssistiti.Position, assistiti.Count - 1);
                 bsAssistiti.DataSource = assistiti;
                 cmdExport.Enabled = assistiti.Count > 0;
                 cmdStampa.Enabled = assistiti.Count > 0;

@@ -362,6 +362,7 @@ namespace MilleFlow.Tornerix
 						return confronto;
 					});
 				}
+				this.bsAssistiti.Position = Math.Min(this.bsAssistiti.Position, this.assistiti.Count - 1);
 				this.bsAssistiti.DataSource = this.assistiti;
 				this.cmdExportPPIP.Enabled = this.assistiti.Count > 0;
 				if (this.tipoPpip == 3 && this.assistiti.Count > 0)
